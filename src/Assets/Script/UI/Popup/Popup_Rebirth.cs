@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class Popup_Rebirth : PopupBase
+{
+	protected override string _goBtnClosePath
+	{
+		get { return "btn_cancel"; }
+	}
+
+	public override void Show(object arg = null)
+	{
+		base.Show(arg);
+
+		UIEventListener.Get(util.Find(gameObject, "btn_ok")).onClick	=	OnClick_btn_ok;
+		UIEventListener.Get(util.Find(gameObject, "btn_cancel")).onClick	=	OnClick_btn_close;
+
+		int	acquireGas	=	DataManager.Instance.GetRebirthGas(GameGlobal.Instance._ingameData._curStage);
+		WT_Localize	wtl		=	util.GetComponent<WT_Localize>(gameObject, "desc/label1");
+		wtl.Set(acquireGas);
+	}
+
+	private void OnClick_btn_ok(GameObject go)
+	{
+		GameGlobal.Instance._gameScene.Rebirth(false);
+		OnClick_btn_close(null);
+	}
+}

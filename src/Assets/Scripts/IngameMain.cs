@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class IngameMain : MonoBehaviour
+{
+	public void Initialize()
+	{
+	}
+}
