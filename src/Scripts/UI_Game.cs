@@ -363,7 +363,7 @@ public class UI_Game : MonoBehaviour
     {
         foreach(Unit unit in _scene._lstUnit)
         {
-            if (unit._state == UNIT_STATE.NONE)
+            if (unit._state == Unit.STATE.NONE)
                 continue;
             unit._ui.SetHighlight(level != -1 && unit._level == level);
         }

@@ -62,7 +62,7 @@ public class Enemy : MonoBehaviour
         return enemy;
     }
 
-	public static double GetMaxHP(bool isBoss)
+	public static double GetMaxHP(bool isBoss = false)
 	{
 		return StageHelper.GetEnemyHp(StageHelper._curStage, StageHelper._curRound, isBoss);
 	}

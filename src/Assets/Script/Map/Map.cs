@@ -128,6 +128,7 @@ public class Map : MonoBehaviour
 		MakePaths();
 
 		_isLoaded	=	true;
+		RepositionBlocks();
 	}
 
 	private bool IsBlockInPath(Block block)

@@ -1,0 +1,2 @@
+// Called when the cross-promotion list has arrived.
+public delegate void VoidCallback_Promo();
