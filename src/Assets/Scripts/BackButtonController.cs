@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The back key (Escape): closes the newest popup or menu whose close button still stands.
+// The back key (Escape): closes the newest popup or menu whose close button still stands; Add also binds the button's tap.
 public static class BackButtonController
 {
 	private class Entry
@@ -21,6 +21,8 @@ public static class BackButtonController
 		// shown again: it moves to the top
 		_lstEntry.RemoveAll(x => x._goButton == goButton);
 		_lstEntry.Add(new Entry() { _goButton = goButton, _cb = cb });
+		// the close button itself closes too
+		UIEventListener.Get(goButton).onClick = x => cb(x);
 	}
 
 	public static void OnClick_btn_back()
