@@ -47,6 +47,7 @@ public class SoundManager : MonoBehaviour {
         _asSoundCommon = util.GetOrAddComponent<AudioSource>(goSound, null);
 		_asBgm = util.GetOrAddComponent<AudioSource>(goBgm, null);
 
+		MakeAudioSource(goSound, SOUND_TYPE.FIRE, 5);
 		MakeAudioSource(goSound, SOUND_TYPE.HIT, 5);
 		MakeAudioSource(goSound, SOUND_TYPE.GOLD, 5);
 		MakeAudioSource(goSound, SOUND_TYPE.SPAWN, 3);
