@@ -6,7 +6,7 @@
 //   drag X1 Y1 X2 Y2    mouse down at screen point 1, moved over 10 frames, up at point 2 (the game's InputManager reads it)
 //   key NAME            a KeyCode (Escape, F11, ...) pressed for one frame
 //   pause / resume      OnApplicationPause(true / false) to every behaviour, as the phone's OS does
-//   show                the screen as text: active labels (screen x,y, path, text), sliders, objects with a UIEventListener
+//   show                the screen as text: active labels (screen x,y, path, text), sprites set, sliders, objects with a UIEventListener
 //   quit
 // `--debug` sets Settings._useDebug before the start.
 using System;
@@ -172,6 +172,8 @@ static class Program
 			}
 			Console.WriteLine("label  " + at + "  " + path + "  \"" + label.text.Replace("\n", "\\n") + "\"");
 		}
+		foreach (SpriteRenderer sr in go.GetComponents<SpriteRenderer>())
+			if (sr.sprite != null) Console.WriteLine("sprite " + sr.sprite.name + "  " + path);
 		foreach (UISlider slider in go.GetComponents<UISlider>())
 			Console.WriteLine("slider " + slider.value.ToString("0.###", CultureInfo.InvariantCulture) + "  " + path);
 		if (go.GetComponent<UIEventListener>() != null) Console.WriteLine("button " + path);

@@ -30,7 +30,7 @@ public class Map : MonoBehaviour
 		if (_isLoaded == false)
 			return;
 
-		ReplaceBG(stage);
+		ReplaceBG(stage + 1);
 	}
 
 	private void ON_GAMESCENE_INITIALIZED()
