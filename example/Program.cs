@@ -3,6 +3,7 @@
 // line (`#` starts a comment; the end of input quits):
 //   wait SECONDS        run that much game time (while paused: only the wall clock passes, no frames run)
 //   click PATH          SendMessage("OnClick") to the first active GameObject whose path ends with PATH, then a frame
+//   slide PATH VALUE    what dragging an NGUI slider's thumb does: sets the value (0..1) of the UISlider at PATH, then a frame
 //   drag X1 Y1 X2 Y2    mouse down at screen point 1, moved over 10 frames, up at point 2 (the game's InputManager reads it)
 //   key NAME            a KeyCode (Escape, F11, ...) pressed for one frame
 //   pause / resume      OnApplicationPause(true / false) to every behaviour, as the phone's OS does
@@ -80,6 +81,16 @@ static class Program
 					else
 					{
 						go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+						Frame();
+					}
+					break;
+				case "slide":
+					GameObject goSlider = FindByPath(c[1]);
+					UISlider slider = goSlider == null ? null : goSlider.GetComponent<UISlider>();
+					if (slider == null) Console.WriteLine("slide: no active slider at " + c[1]);
+					else
+					{
+						slider.value = F(c[2]);
 						Frame();
 					}
 					break;

@@ -27,7 +27,7 @@ public static class InterstitialHelper
 		if (curTime < GameGlobal.Instance._onApplicationPauseFalseTime + stageDesignInfo.interstitialDelay)
 			return;
 
-		if (curTime < _lastShowTime + stageDesignInfo.interstitialAchivementProb)
+		if (curTime < _lastShowTime + stageDesignInfo.interstitialCoolTime)
 			return;
 
 		// Check Probality
