@@ -7,30 +7,10 @@ using Xunit;
 public class ArtifactRebirthAchievementTests : IDisposable
 {
 	// each test leaves a new game behind it, as it found one (its fusion buff and stage do not leak)
-	public void Dispose() { Fresh(); }
+	public void Dispose() { G.NewGame(); }
 
 	static StringManager S { get { return StringManager.Instance; } }
 
-	// a new game with no click buff left over from another test
-	static void Fresh()
-	{
-		G.NewGame();
-		foreach (UserClickBuffInfo b in ClickBuffManager.Instance._lstUserClickBuffInfo.ToArray()) b.SetState(USER_CLICK_BUFF_STATE.NONE);
-		G.Run(0.3f);
-	}
-
-	// the debug panel's next-round call until that stage
-	static void Stage(int n) { while (G.Data._curStage < n) G.Scene.ToNextRound(); G.Run(0.1f); }
-
-	// a tap; from interstitialStageLimit a button tap may open the editor's interstitial YesNo: close it
-	static void Tap(string path)
-	{
-		G.Click(path);
-		GameObject yn = G.Find("POPUP_YesNo(Clone)/label1");
-		if (yn != null && yn.GetComponent<UILabel>().text == "Show:Interstital") G.Click("POPUP_YesNo(Clone)/btn_cancel");
-	}
-
-	static string Toast() { return G.Text("POPUP_Toast(Clone)/label"); }
 	static List<User_Artifact> Owned { get { return G.Data._lstUserArtifact; } }
 	static User_Achivement Ach(ACHIVEMENT_TYPE t) { return AchivementHelper.GetUserAchivementInfo(t); }
 	static void Add(params int[] ids) { foreach (int id in ids) ArtifactHelper.Add(new User_Artifact() { id = id, level = 1 }); }
@@ -38,10 +18,10 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Artifact_GachaGivesFirstArtifact_UpgradeForGas_ResellForCash()
 	{
-		Fresh();
-		Stage(3);
+		G.NewGame();
+		G.Stage(3);
 		Assert.Equal(10, G.Data._gas);	// stage 3's bonus
-		Tap("tab/btn_artifact");
+		G.Tap("tab/btn_artifact");
 		Assert.Equal("10", G.Text("ITEM_GameMenu_1/artifact_gacha/btn_upgrade/price/label"));
 		G.Click("ITEM_GameMenu_1/artifact_gacha/btn_upgrade");
 		Assert.Equal(S.Get("artifact_gacha_confirm"), G.Text("POPUP_YesNo(Clone)/label1"));
@@ -53,7 +33,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		Assert.Equal(S.Get("artifact_title", "5"), G.Text("List/pivot/TitleLabel"));
 
 		G.Data._gas = 100;
-		Tap("ITEM_GameMenu_2/artifact/btn_upgrade");
+		G.Tap("ITEM_GameMenu_2/artifact/btn_upgrade");
 		Assert.Equal(2, Owned[0].level);
 		Assert.Equal(95, G.Data._gas);
 		Assert.Equal(S.Get("level_format", 2), G.Text("ITEM_GameMenu_2/artifact/name/level"));
@@ -75,12 +55,12 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Artifact_Mistakes_NoGas_AllOwned_ResellNoCash_MaxLevel_DrawsAmongNotOwned()
 	{
-		Fresh();
-		Stage(3);
+		G.NewGame();
+		G.Stage(3);
 		G.Data._gas = 0;
-		Tap("tab/btn_artifact");
+		G.Tap("tab/btn_artifact");
 		G.Click("ITEM_GameMenu_1/artifact_gacha/btn_upgrade");
-		Assert.Equal(S.Get("notice_not_enough_gas"), Toast());
+		Assert.Equal(S.Get("notice_not_enough_gas"), G.Toast());
 		Assert.Null(G.Find("POPUP_YesNo(Clone)"));
 
 		G.Data._gas = 100000;
@@ -90,7 +70,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		G.Click("POPUP_ArtifactGacha(Clone)/btn_ok");
 		long gas = G.Data._gas;
 		G.Click("ITEM_GameMenu_1/artifact_gacha/btn_upgrade");
-		Assert.Equal(S.Get("notice_max_artifact"), Toast());
+		Assert.Equal(S.Get("notice_max_artifact"), G.Toast());
 		Assert.Equal(gas, G.Data._gas);
 
 		G.Data._cash = 0;
@@ -100,8 +80,8 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		Assert.Equal(9, Owned.Count);
 		G.Click("Popup_ArtifactReSell(Clone)/btn_close");
 
-		for (int i = 0; i < 5; i++) Tap("ITEM_GameMenu_2/artifact/btn_upgrade");
-		Assert.Equal(S.Get("notice_max_level"), Toast());
+		for (int i = 0; i < 5; i++) G.Tap("ITEM_GameMenu_2/artifact/btn_upgrade");
+		Assert.Equal(S.Get("notice_max_level"), G.Toast());
 		Assert.Equal(5, Owned[0].level);
 		Assert.Equal(gas - 5 - 10 - 20 - 40, G.Data._gas);
 		Assert.Equal(S.Get("max_level"), G.Text("ITEM_GameMenu_2/artifact/btn_upgrade/price/label"));
@@ -110,7 +90,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Artifact_EffectsOnGoldCritMimicDamageAndSkillTimes()
 	{
-		Fresh();
+		G.NewGame();
 		double normal = StageHelper._normalGoldBuffRatio, boss = StageHelper._bossGoldBuffRatio, mimic = StageHelper._mimicGoldBuffRatio;
 		ActiveSkill s = G.Data._lstActiveSkill.Find(x => x._id == 1);
 		float cooldown = s._cooldown, duration = s._duration;
@@ -128,11 +108,11 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Rebirth_LockedBeforeItsStage_ThenGivesGasAndStartsOverKeepingArtifacts()
 	{
-		Fresh();
-		Tap("tab/btn_artifact");
+		G.NewGame();
+		G.Tap("tab/btn_artifact");
 		Assert.Equal(S.Get("unlock_stage", 5), G.Text("ITEM_GameMenu_0/disable/label"));
-		Tap("List/pivot/closePanel/btn_close");
-		Stage(5);
+		G.Tap("List/pivot/closePanel/btn_close");
+		G.Stage(5);
 		Assert.Equal(18, G.Data._gas);	// bonus gas of stages 3, 4, 5
 		G.Data._gold = 1000;
 		G.Scene.UpgradePassiveSkill(1);
@@ -140,7 +120,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		G.Scene.ArtifactGacha();
 		G.Click("POPUP_ArtifactGacha(Clone)/btn_ok");
 		G.Data._cash = 7;
-		Tap("tab/btn_artifact");
+		G.Tap("tab/btn_artifact");
 		Assert.Null(G.Find("ITEM_GameMenu_0/disable"));
 		G.Click("ITEM_GameMenu_0/rebirth/btn_upgrade");
 		Assert.Equal(S.Get("rebirth_gas", 25), G.Text("POPUP_Rebirth(Clone)/desc/label1"));
@@ -164,22 +144,22 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Achievement_KillsAlarmButtonRewardAndCompletedRow()
 	{
-		Fresh();
+		G.NewGame();
 		User_Achivement kills = Ach(ACHIVEMENT_TYPE.MONSTER_KILL);
 		Assert.True(G.RunUntil(() => kills.value >= 10, 90f));
 		Assert.Equal(S.GetAchivementDesc(1, 1), G.Text("Popup_AchivementAlram(Clone)/AnchorTop/pivot/Sprite/Sprite/label"));
 		Animation ani = G.Find("AnchorTop/btn_achivement").GetComponent<Animation>();
 		Assert.True(G.RunUntil(() => ani.isPlaying, 2.5f));
 
-		Tap("AnchorTop/btn_achivement");
+		G.Tap("AnchorTop/btn_achivement");
 		Assert.NotNull(G.Find("ITEM_Achivement_7"));
 		Assert.Equal(1f, G.Find("ITEM_Achivement_0/btn_reward").GetComponent<UISprite>().alpha);
 		Assert.Equal(0.5f, G.Find("ITEM_Achivement_5/btn_reward").GetComponent<UISprite>().alpha);
 		long cash = G.Data._cash;
-		Tap("ITEM_Achivement_5/btn_reward");	// rebirths: 0 of 1
+		G.Tap("ITEM_Achivement_5/btn_reward");	// rebirths: 0 of 1
 		Assert.Equal(cash, G.Data._cash);
 		Assert.Null(G.Find("POPUP_AchivementReward(Clone)"));
-		Tap("ITEM_Achivement_0/btn_reward");
+		G.Tap("ITEM_Achivement_0/btn_reward");
 		Assert.Equal(cash + 5, G.Data._cash);
 		Assert.Equal("5", G.Text("POPUP_AchivementReward(Clone)/icon/label"));
 		Assert.Equal(1, kills.level);
@@ -189,7 +169,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		Add(1, 2, 3, 4, 5, 6, 7, 8, 9);
 		for (int i = 0; i < 5; i++)
 		{
-			Tap("ITEM_Achivement_4/btn_reward");
+			G.Tap("ITEM_Achivement_4/btn_reward");
 			G.Click("POPUP_AchivementReward(Clone)/btn_ok");
 		}
 		Assert.NotNull(G.Find("ITEM_Achivement_4/label_complete"));
@@ -200,7 +180,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 	[Fact]
 	public void Achievement_GameEventsCountUp_AlarmsQueue()
 	{
-		Fresh();
+		G.NewGame();
 		Add(1, 2, 3);	// owned 1 and 3: two levels reached in a row
 		string alarm = "Popup_AchivementAlram(Clone)/AnchorTop/pivot/Sprite/Sprite/label";
 		Assert.Equal(S.GetAchivementDesc(5, 1), G.Text(alarm));
@@ -217,7 +197,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		double spawns = Ach(ACHIVEMENT_TYPE.UNIT_SPAWN).value;
 		G.Scene.SpawnNewUnit();
 		Assert.Equal(spawns + 1, Ach(ACHIVEMENT_TYPE.UNIT_SPAWN).value);
-		Stage(2);
+		G.Stage(2);
 		Assert.Equal(2, Ach(ACHIVEMENT_TYPE.STAGE_CLEAR).value);
 	}
 }

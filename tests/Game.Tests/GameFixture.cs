@@ -35,10 +35,24 @@ public static class G
 		Boot();
 		Time.timeScale = 1f;
 		Scene.Rebirth(true);
+		foreach (UserClickBuffInfo b in ClickBuffManager.Instance._lstUserClickBuffInfo.ToArray()) b.SetState(USER_CLICK_BUFF_STATE.NONE);
 		foreach (string key in new[] { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL })
 			PlayerPrefs.SetInt(key, 1);
 		Run(1.5f);
 	}
+
+	// the debug panel's next-round call until that stage
+	public static void Stage(int n) { while (Data._curStage < n) Scene.ToNextRound(); Run(0.1f); }
+
+	// a tap; from interstitialStageLimit a button tap may open the editor's interstitial YesNo: close it
+	public static void Tap(string path)
+	{
+		Click(path);
+		GameObject yn = Find("POPUP_YesNo(Clone)/label1");
+		if (yn != null && yn.GetComponent<UILabel>().text == "Show:Interstital") Click("POPUP_YesNo(Clone)/btn_cancel");
+	}
+
+	public static string Toast() { return Text("POPUP_Toast(Clone)/label"); }
 
 	public static void Run(float seconds)
 	{

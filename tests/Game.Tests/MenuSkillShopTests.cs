@@ -6,30 +6,10 @@ using Xunit;
 public class MenuSkillShopTests : IDisposable
 {
 	// each test leaves a new game behind it, as it found one (its fusion buff and stage do not leak)
-	public void Dispose() { Fresh(); }
+	public void Dispose() { G.NewGame(); }
 
 	static StringManager S { get { return StringManager.Instance; } }
 
-	// a new game with no click buff left over from another test
-	static void Fresh()
-	{
-		G.NewGame();
-		foreach (UserClickBuffInfo b in ClickBuffManager.Instance._lstUserClickBuffInfo.ToArray()) b.SetState(USER_CLICK_BUFF_STATE.NONE);
-		G.Run(0.3f);
-	}
-
-	// the debug panel's next-round call until that stage
-	static void Stage(int n) { while (G.Data._curStage < n) G.Scene.ToNextRound(); G.Run(0.1f); }
-
-	// a tap; from interstitialStageLimit a button tap may open the editor's interstitial YesNo: close it
-	static void Tap(string path)
-	{
-		G.Click(path);
-		GameObject yn = G.Find("POPUP_YesNo(Clone)/label1");
-		if (yn != null && yn.GetComponent<UILabel>().text == "Show:Interstital") G.Click("POPUP_YesNo(Clone)/btn_cancel");
-	}
-
-	static string Toast() { return G.Text("POPUP_Toast(Clone)/label"); }
 	static ActiveSkill Active(int id) { return G.Data._lstActiveSkill.Find(x => x._id == id); }
 	static PassiveSkill Passive(int id) { return G.Data._lstPassiveSkill.Find(x => x._id == id); }
 
@@ -42,39 +22,39 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void Menu_TabsListsLocksRedBallsAndClose()
 	{
-		Fresh();
+		G.NewGame();
 		Assert.Equal(S.Get("unlock_stage", 3), G.Text("tab/btn_artifact/disable/label"));
 		Assert.Null(G.Find("tab/btn_active/disable"));
-		Tap("tab/btn_active");
+		G.Tap("tab/btn_active");
 		Assert.Equal(S.Get("active_skill"), G.Text("List/pivot/TitleLabel"));
 		Assert.NotNull(G.Find("ITEM_GameMenu_5/skill_active"));
 		Assert.Null(G.Find("ITEM_GameMenu_6"));
 		Assert.True(InputManager.Instance._lock);
-		Tap("List/pivot/closePanel/btn_close");
+		G.Tap("List/pivot/closePanel/btn_close");
 		Assert.Null(G.Find("menu/List"));
 		Assert.False(InputManager.Instance._lock);
-		Tap("tab/btn_shop");
+		G.Tap("tab/btn_shop");
 		Assert.Equal(S.Get("shop"), G.Text("List/pivot/TitleLabel"));
 		Assert.NotNull(G.Find("ITEM_GameMenu_2/shop"));
 		BackButtonController.OnClick_btn_back();	// what Escape does
 		Assert.Null(G.Find("menu/List"));
-		Tap("tab/btn_artifact");
+		G.Tap("tab/btn_artifact");
 		Assert.NotNull(G.Find("ITEM_GameMenu_0/rebirth"));
 		Assert.NotNull(G.Find("ITEM_GameMenu_1/artifact_gacha"));
 		Assert.Null(G.Find("ITEM_GameMenu_2"));
-		Tap("List/pivot/closePanel/btn_close");
+		G.Tap("List/pivot/closePanel/btn_close");
 
 		// clearing stage 1 unlocks skills of stage 2: red balls; opening the tab turns its ball off
 		Assert.Null(G.Find("tab/btn_active/new"));
-		Stage(2);
+		G.Stage(2);
 		Assert.NotNull(G.Find("tab/btn_active/new"));
 		Assert.NotNull(G.Find("tab/btn_passive/new"));
 		Assert.Null(G.Find("tab/btn_artifact/new"));
-		Tap("tab/btn_active");
+		G.Tap("tab/btn_active");
 		Assert.Null(G.Find("tab/btn_active/new"));
 		Assert.False(RedBallHelper.GetActiveRedBall(RedBallHelper.TYPE.ACTIVE_SKILL));
-		Tap("List/pivot/closePanel/btn_close");
-		Stage(3);
+		G.Tap("List/pivot/closePanel/btn_close");
+		G.Stage(3);
 		Assert.Null(G.Find("tab/btn_artifact/disable"));
 		Assert.NotNull(G.Find("tab/btn_artifact/new"));
 	}
@@ -82,10 +62,10 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void ActiveSkill_TapPlaysCoolsDownReadyAgain_UpgradeForGold()
 	{
-		Fresh();
+		G.NewGame();
 		ActiveSkill s = Active(1);
 		Assert.Equal(ActiveSkill.STATE.WAIT, s._state);
-		Tap("skills/skill1/UI_CoolTime(Clone)/icon_bg");
+		G.Tap("skills/skill1/UI_CoolTime(Clone)/icon_bg");
 		Assert.Equal(ActiveSkill.STATE.PLAYING, s._state);
 		Assert.Equal(1.5, StageHelper._attackPowerBuffRatio, 6);
 		UI_AdjustedBuff bar = Bar(b => b._activeSkill == s);
@@ -99,7 +79,7 @@ public class MenuSkillShopTests : IDisposable
 		Assert.Equal(1.0, StageHelper._attackPowerBuffRatio, 6);
 		Assert.Null(Bar(b => b._activeSkill == s));
 		Assert.Equal(Color.gray, G.Find("skills/skill1/UI_CoolTime(Clone)/icon").GetComponent<UISprite>().color);
-		Tap("skills/skill1/UI_CoolTime(Clone)/icon_bg");	// no replay while cooling down
+		G.Tap("skills/skill1/UI_CoolTime(Clone)/icon_bg");	// no replay while cooling down
 		Assert.Equal(ActiveSkill.STATE.COOLTIME, s._state);
 		s._lastSkillUseTicks -= TimeSpan.FromSeconds(s._cooldown).Ticks;
 		G.Run(0.1f);
@@ -107,8 +87,8 @@ public class MenuSkillShopTests : IDisposable
 		Assert.Equal("", G.Text("skills/skill1/UI_CoolTime(Clone)/lblTime"));
 
 		G.Data._gold = 100;
-		Tap("tab/btn_active");
-		Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
+		G.Tap("tab/btn_active");
+		G.Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
 		Assert.Equal(1, s._level);
 		Assert.Equal(80, G.Data._gold, 6);
 		Assert.Equal(S.Get("level_format", 1), G.Text("ITEM_GameMenu_0/skill_active/level"));
@@ -119,10 +99,10 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void ActiveSkill_EachTypeBuffsStageHelperWhilePlaying()
 	{
-		Fresh();
-		Stage(4);
+		G.NewGame();
+		G.Stage(4);
 		Assert.Null(G.Find("skills/skill6/UI_CoolTime(Clone)/disable"));
-		foreach (int i in new[] { 2, 3, 5, 6 }) Tap("skills/skill" + i + "/UI_CoolTime(Clone)/icon_bg");
+		foreach (int i in new[] { 2, 3, 5, 6 }) G.Tap("skills/skill" + i + "/UI_CoolTime(Clone)/icon_bg");
 		Assert.Equal(1.3f, StageHelper._attackDurationBuffRatio, 4);
 		Assert.Equal(0.2f, StageHelper._criticalBuffRatio, 4);
 		Assert.Equal(StageHelper.GetEnemyTotalGold() * 0.05, StageHelper._goldShowGold, 6);
@@ -137,27 +117,27 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void ActiveSkill_Locked_AndUpgradeMistakes_GoldStageMaxLevel()
 	{
-		Fresh();
+		G.NewGame();
 		Assert.NotNull(G.Find("skills/skill3/UI_CoolTime(Clone)/disable"));
-		Tap("skills/skill3/UI_CoolTime(Clone)/icon_bg");
+		G.Tap("skills/skill3/UI_CoolTime(Clone)/icon_bg");
 		Assert.Equal(ActiveSkill.STATE.NONE, Active(3)._state);
-		Tap("tab/btn_active");
+		G.Tap("tab/btn_active");
 		Assert.Equal(S.Get("unlock_stage", 2), G.Text("ITEM_GameMenu_2/disable/label"));
 		G.Data._gold = 0;
-		Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
-		Assert.Equal(S.Get("notice_not_enough_gold"), Toast());
+		G.Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
+		Assert.Equal(S.Get("notice_not_enough_gold"), G.Toast());
 		Assert.Equal(0, Active(1)._level);
 		G.Data._gold = 10000;
-		Tap("ITEM_GameMenu_2/skill_active/btn_upgrade");
-		Assert.Equal(S.Get("notice_not_enough_stage", 2), Toast());
+		G.Tap("ITEM_GameMenu_2/skill_active/btn_upgrade");
+		Assert.Equal(S.Get("notice_not_enough_stage", 2), G.Toast());
 		Assert.Equal(0, Active(3)._level);
-		for (int i = 0; i < 4; i++) Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
+		for (int i = 0; i < 4; i++) G.Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
 		Assert.Equal(4, Active(1)._level);
 		Assert.Equal(S.Get("max_level"), G.Text("ITEM_GameMenu_0/skill_active/btn_upgrade/price/label"));
 		Assert.Null(G.Find("ITEM_GameMenu_0/skill_active/level/incVal"));
 		double gold = G.Data._gold;
-		Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
-		Assert.Equal(S.Get("notice_max_level"), Toast());
+		G.Tap("ITEM_GameMenu_0/skill_active/btn_upgrade");
+		Assert.Equal(S.Get("notice_max_level"), G.Toast());
 		Assert.Equal(4, Active(1)._level);
 		Assert.Equal(gold, G.Data._gold);
 		Assert.Equal(10000 - 20 - 60 - 150 - 400, gold, 6);
@@ -166,27 +146,27 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void PassiveSkill_UpgradesRaiseStatsAndSpawnLevelRelevelsUnits()
 	{
-		Fresh();
+		G.NewGame();
 		G.Data._gold = 10000;
-		Tap("tab/btn_passive");
-		foreach (int i in new[] { 0, 1, 2 }) Tap("ITEM_GameMenu_" + i + "/skill_passive/btn_upgrade");
+		G.Tap("tab/btn_passive");
+		foreach (int i in new[] { 0, 1, 2 }) G.Tap("ITEM_GameMenu_" + i + "/skill_passive/btn_upgrade");
 		Assert.Equal(1.1, StageHelper._attackPowerBuffRatio, 6);
 		Assert.Equal(2, StageHelper._attackPowerPlus, 6);
 		Assert.Equal(1.05f, StageHelper._attackDurationBuffRatio, 4);
 		Assert.Equal(9970, G.Data._gold, 6);
 		Assert.Equal(S.Get("level_format", 1), G.Text("ITEM_GameMenu_0/skill_passive/level"));
-		Tap("List/pivot/closePanel/btn_close");
+		G.Tap("List/pivot/closePanel/btn_close");
 
-		Stage(3);
+		G.Stage(3);
 		Assert.True(G.RunUntil(() => G.Scene._lstUnit.FindAll(u => u._state != Unit.STATE.NONE).Count >= 2, 12f));
-		Tap("tab/btn_passive");
-		Tap("ITEM_GameMenu_4/skill_passive/btn_upgrade");	// every unit at least level 2
+		G.Tap("tab/btn_passive");
+		G.Tap("ITEM_GameMenu_4/skill_passive/btn_upgrade");	// every unit at least level 2
 		Assert.True(G.Scene._lstUnit.TrueForAll(u => u._state == Unit.STATE.NONE || u._level >= 2));
-		Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");
-		Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");	// spawn level 2
+		G.Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");
+		G.Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");	// spawn level 2
 		int grade;
 		Assert.Equal(2, StageHelper.GetSpawnUnitLevel(out grade));
-		for (int i = 0; i < 2; i++) Tap("ITEM_GameMenu_4/skill_passive/btn_upgrade");
+		for (int i = 0; i < 2; i++) G.Tap("ITEM_GameMenu_4/skill_passive/btn_upgrade");
 		Assert.True(G.Scene._lstUnit.TrueForAll(u => u._state == Unit.STATE.NONE || u._level >= 4));
 		Assert.Equal(S.Get("max_level"), G.Text("ITEM_GameMenu_4/skill_passive/btn_upgrade/price/label"));
 	}
@@ -194,17 +174,17 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void PassiveSkill_UpgradeMistakes_GoldStageMaxLevel()
 	{
-		Fresh();
+		G.NewGame();
 		G.Data._gold = 0;
-		Tap("tab/btn_passive");
-		Tap("ITEM_GameMenu_0/skill_passive/btn_upgrade");
-		Assert.Equal(S.Get("notice_not_enough_gold"), Toast());
+		G.Tap("tab/btn_passive");
+		G.Tap("ITEM_GameMenu_0/skill_passive/btn_upgrade");
+		Assert.Equal(S.Get("notice_not_enough_gold"), G.Toast());
 		G.Data._gold = 10000;
-		Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");
-		Assert.Equal(S.Get("notice_not_enough_stage", 2), Toast());
+		G.Tap("ITEM_GameMenu_3/skill_passive/btn_upgrade");
+		Assert.Equal(S.Get("notice_not_enough_stage", 2), G.Toast());
 		Assert.Equal(0, Passive(4)._level);
-		for (int i = 0; i < 6; i++) Tap("ITEM_GameMenu_0/skill_passive/btn_upgrade");
-		Assert.Equal(S.Get("notice_max_level"), Toast());
+		for (int i = 0; i < 6; i++) G.Tap("ITEM_GameMenu_0/skill_passive/btn_upgrade");
+		Assert.Equal(S.Get("notice_max_level"), G.Toast());
 		Assert.Equal(5, Passive(1)._level);
 		Assert.Equal(10000 - 10 - 30 - 80 - 200 - 500, G.Data._gold, 6);
 	}
@@ -212,18 +192,18 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void Shop_GoldPackAndFusionForCash()
 	{
-		Fresh();
+		G.NewGame();
 		G.Data._cash = 100;
-		Tap("tab/btn_shop");
+		G.Tap("tab/btn_shop");
 		double gold = G.Data._gold, pack = gameutil.GetEnemyTotalGold(1, 1) * 10;
 		Assert.Equal(S.Get("shop_gold_desc", gameutil.GetNumberString(pack)), G.Text("ITEM_GameMenu_0/shop/desc"));
-		Tap("ITEM_GameMenu_0/shop/btn_buy");
+		G.Tap("ITEM_GameMenu_0/shop/btn_buy");
 		Assert.Equal(gold + pack, G.Data._gold, 6);
 		Assert.Equal(90, G.Data._cash);
 		Assert.NotNull(G.Find("Popup_Wallet(Clone)"));
-		Tap("ITEM_GameMenu_1/shop/btn_buy");
+		G.Tap("ITEM_GameMenu_1/shop/btn_buy");
 		Assert.Equal(70, G.Data._cash);
-		Assert.Equal(S.Get("msg_fusion"), Toast());
+		Assert.Equal(S.Get("msg_fusion"), G.Toast());
 		UserClickBuffInfo fusion = ClickBuffManager.Instance._lstUserClickBuffInfo.Find(x => x.info.type == CLICK_BUFF_TYPE.FUSION);
 		Assert.Equal(USER_CLICK_BUFF_STATE.ON_BUFF, fusion.state);
 		Assert.NotNull(Bar(b => b._userClickBuffInfo == fusion));
@@ -232,19 +212,19 @@ public class MenuSkillShopTests : IDisposable
 	[Fact]
 	public void Shop_Mistakes_NoCash_SecondFusion_AdLockedEmptyThenReady()
 	{
-		Fresh();
+		G.NewGame();
 		G.Data._cash = 0;
-		Tap("tab/btn_shop");
-		Tap("ITEM_GameMenu_0/shop/btn_buy");
-		Assert.Equal(S.Get("notice_not_enough_cash"), Toast());
+		G.Tap("tab/btn_shop");
+		G.Tap("ITEM_GameMenu_0/shop/btn_buy");
+		Assert.Equal(S.Get("notice_not_enough_cash"), G.Toast());
 		Assert.Equal(0, G.Data._cash);
 		Assert.NotNull(G.Find("ITEM_GameMenu_2/disable"));
-		Tap("List/pivot/closePanel/btn_close");
-		Stage(2);
-		Tap("tab/btn_shop");
+		G.Tap("List/pivot/closePanel/btn_close");
+		G.Stage(2);
+		G.Tap("tab/btn_shop");
 		Assert.Null(G.Find("ITEM_GameMenu_2/disable"));
-		Tap("ITEM_GameMenu_2/shop/btn_buy");
-		Assert.Equal(S.Get("ad_empty"), Toast());
+		G.Tap("ITEM_GameMenu_2/shop/btn_buy");
+		Assert.Equal(S.Get("ad_empty"), G.Toast());
 		Assert.False(ClickBuffManager.Instance.HasBuffType(CLICK_BUFF_TYPE.FUSION));
 
 		DelaySecSetting keep = AdManager.Instance._delaySecSetting;
@@ -252,14 +232,14 @@ public class MenuSkillShopTests : IDisposable
 		{
 			AdManager.Instance._delaySecSetting = new DelaySecSetting() { DELAY_SEC_UNITY_AD = -1 };	// ads shown by other tests do not count
 			UnityEngine.Advertisements.Advertisement.SetReadyForTest(UnityEngine.Advertisements.ShowResult.Finished);
-			Tap("ITEM_GameMenu_2/shop/btn_buy");
+			G.Tap("ITEM_GameMenu_2/shop/btn_buy");
 		}
 		finally { AdManager.Instance._delaySecSetting = keep; UnityEngine.Advertisements.Advertisement.SetReadyForTest(null); }
 		Assert.True(ClickBuffManager.Instance.HasBuffType(CLICK_BUFF_TYPE.FUSION));
 		Assert.Equal(0, G.Data._cash);
 		G.Data._cash = 100;
-		Tap("ITEM_GameMenu_1/shop/btn_buy");
-		Assert.Equal(S.Get("msg_already_fusion"), Toast());
+		G.Tap("ITEM_GameMenu_1/shop/btn_buy");
+		Assert.Equal(S.Get("msg_already_fusion"), G.Toast());
 		Assert.Equal(100, G.Data._cash);
 		Assert.Single(ClickBuffManager.Instance._lstUserClickBuffInfo.FindAll(x => x.info.type == CLICK_BUFF_TYPE.FUSION));
 	}
