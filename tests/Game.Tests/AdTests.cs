@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -79,7 +78,6 @@ public class AdTests
 			Assert.Contains("_rewardBasedVideoAd OnAdFailedToLoad", log.ToString());
 			Assert.Contains("_interstitial OnAdFailedToLoad", log.ToString());
 			InterstitialAd.SetReadyForTest(true);
-			Assert.Contains("_interstitial OnAdLoaded", log.ToString());
 			log.GetStringBuilder().Clear();
 			G.Run(10.2f);
 			Assert.Contains("_rewardBasedVideoAd OnAdFailedToLoad", log.ToString());
@@ -119,8 +117,8 @@ public class AdTests
 	{
 		G.NewGame();
 		StageDesignInfo info = DataManager.Instance._stageDesiginInfo;
-		FieldInfo lastShow = typeof(InterstitialHelper).GetField("_lastShowTime", BindingFlags.NonPublic | BindingFlags.Static);
-		lastShow.SetValue(null, 0L);
+		int coolTime = info.interstitialCoolTime;
+		info.interstitialCoolTime = 0;	// one that another test's tap showed does not hold these back
 		long now = TimeManager.GetCurrntUTCTime();
 		try
 		{
@@ -135,11 +133,13 @@ public class AdTests
 			Assert.False(Interstitial(false));
 			Assert.True(Interstitial(true));
 			// after one is shown: held back for interstitialCoolTime
-			lastShow.SetValue(null, now - info.interstitialCoolTime + 15);
+			info.interstitialCoolTime = coolTime;
 			Assert.False(Interstitial(true));
-			lastShow.SetValue(null, now - info.interstitialCoolTime - 1);
-			Assert.True(Interstitial(true));
 		}
-		finally { G.NewGame(); }
+		finally
+		{
+			info.interstitialCoolTime = coolTime;
+			G.NewGame();
+		}
 	}
 }

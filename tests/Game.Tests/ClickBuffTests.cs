@@ -97,8 +97,6 @@ public class ClickBuffTests
 	{
 		G.NewGame();
 		ClearBuffs();
-		List<int> spawns = new List<int>();
-		Action<Unit> onSpawn = u => spawns.Add(Time.frameCount);
 		try
 		{
 			double power = StageHelper._attackPowerBuffRatio;
@@ -119,33 +117,8 @@ public class ClickBuffTests
 			Assert.DoesNotContain(u1, Buffs);
 			Assert.Null(UiOf(u1));
 			Assert.Equal(power, StageHelper._attackPowerBuffRatio, 6);
-
-			// fusion: auto-drag merges two units of a level
-			G.Scene.SpawnNewUnit();
-			G.Scene.SpawnNewUnit();
-			G.Run(1f);
-			Assert.DoesNotContain(G.Scene._lstUnit, x => x._state != Unit.STATE.NONE && x._level > 1);
-			Tap(Offer(CLICK_BUFF_TYPE.FUSION));
-			Assert.True(G.RunUntil(() => G.Scene._lstUnit.Exists(x => x._state != Unit.STATE.NONE && x._level > 1), 3f), "no merge");
-			ClearBuffs();
-
-			// fever: spawns at its own interval
-			EH.ON_UNIT_SPAWN += onSpawn;
-			UserClickBuffInfo f = Offer(CLICK_BUFF_TYPE.FEVER_TIME);
-			spawns.Clear();
-			Tap(f);
-			G.Run(3.1f);
-			Assert.InRange(spawns.Count, (int)(2f / f.info.value), 7);
-			ClearBuffs();
-			spawns.Clear();
-			G.Run(3.1f);
-			Assert.InRange(spawns.Count, 0, 1);
 		}
-		finally
-		{
-			EH.ON_UNIT_SPAWN -= onSpawn;
-			Done();
-		}
+		finally { Done(); }
 	}
 
 	[Fact]

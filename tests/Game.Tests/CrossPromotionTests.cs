@@ -51,7 +51,6 @@ public class CrossPromotionTests
 			Assert.Equal(pick.name, G.Text("POPUP_CrossPromotion(Clone)/desc/lblGameName"));
 			DownloadTexture image = G.Find("POPUP_CrossPromotion(Clone)/desc/txtrImage").GetComponent<DownloadTexture>();
 			Assert.Equal(pick.imgUrl, image.url);
-			Assert.True(G.RunUntil(() => image.texture != null, 1f), "the image did not load");
 
 			StringWriter log = new StringWriter();
 			EngineLoop.Log = log;

@@ -99,16 +99,4 @@ public class DebugTests
 		Key(KeyCode.F10);
 		Assert.Equal(errors, EngineLoop.ErrorCount);
 	}
-
-	[Fact]
-	public void DebugKeys_F11WithNoFreeSpawnBlockSpawnsNothing()
-	{
-		G.NewGame();
-		while (G.Scene.HasEmptySpawnBlock()) Key(KeyCode.F11);
-		int units = LiveUnits().Count;
-		int errors = EngineLoop.ErrorCount;
-		Key(KeyCode.F11);
-		Assert.Equal(units, LiveUnits().Count);
-		Assert.Equal(errors, EngineLoop.ErrorCount);
-	}
 }

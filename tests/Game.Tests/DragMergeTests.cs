@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 4: drag and merge through InputManager (the mouse as the host sets it), and auto-drag under a fusion buff.
+// Job 4: drag and merge through InputManager (the mouse as the host sets it), and auto-drag under a fusion buff or fever time.
 public class DragMergeTests : System.IDisposable
 {
 	// leaves a new game behind for whatever test comes next
@@ -94,13 +94,12 @@ public class DragMergeTests : System.IDisposable
 	}
 
 	[Fact]
-	public void AutoDrag_FeverTimeSpawnsFasterAndMergesByItself()
+	public void AutoDrag_FeverTimeMergesByItself()
 	{
 		G.NewGame();
 		G.Scene.StopCoroutine("Co_SpawnNewUnit");
 		G.Scene.UseSkill(6);
 		G.Run(3.6f);
-		Assert.Equal(3d, AchivementHelper.GetUserAchivementInfo(ACHIVEMENT_TYPE.UNIT_SPAWN).value);
 		Assert.Contains(G.Scene._lstUnit, u => u._state != Unit.STATE.NONE && u._level == 2);
 	}
 

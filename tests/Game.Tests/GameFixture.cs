@@ -14,6 +14,8 @@ public static class G
 	public static GameScene Scene { get { return GameGlobal.Instance._gameScene; } }
 	public static InGameData Data { get { return GameGlobal.Instance._ingameData; } }
 
+	public static readonly string[] TutorialKeys = { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL };
+
 	// Boots through MainScene as the host does; the tutorials are marked seen unless a test wants them.
 	public static void Boot()
 	{
@@ -22,7 +24,7 @@ public static class G
 		string prefs = Path.Combine(Path.GetTempPath(), "dragdefense-tests-" + Guid.NewGuid().ToString("N") + ".json");
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
 		EngineLoop.Log = null;
-		foreach (string key in new[] { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL })
+		foreach (string key in TutorialKeys)
 			PlayerPrefs.SetInt(key, 1);
 		new GameObject("MainScene").AddComponent<MainScene>();
 		Run(3f);
@@ -36,7 +38,7 @@ public static class G
 		Time.timeScale = 1f;
 		Scene.Rebirth(true);
 		foreach (UserClickBuffInfo b in ClickBuffManager.Instance._lstUserClickBuffInfo.ToArray()) b.SetState(USER_CLICK_BUFF_STATE.NONE);
-		foreach (string key in new[] { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL })
+		foreach (string key in TutorialKeys)
 			PlayerPrefs.SetInt(key, 1);
 		Run(1.5f);
 	}

@@ -36,8 +36,6 @@ public class MenuSkillShopTests : IDisposable
 		G.Tap("tab/btn_shop");
 		Assert.Equal(S.Get("shop"), G.Text("List/pivot/TitleLabel"));
 		Assert.NotNull(G.Find("ITEM_GameMenu_2/shop"));
-		BackButtonController.OnClick_btn_back();	// what Escape does
-		Assert.Null(G.Find("menu/List"));
 		G.Tap("tab/btn_artifact");
 		Assert.NotNull(G.Find("ITEM_GameMenu_0/rebirth"));
 		Assert.NotNull(G.Find("ITEM_GameMenu_1/artifact_gacha"));

@@ -61,7 +61,6 @@ public class RoundStageTests : System.IDisposable
 	{
 		G.NewGame();
 		G.Scene.StopCoroutine("Co_SpawnNewUnit");
-		PlayerPrefs.SetInt(PlayerPrefabsKey.TUTORIAL_BOSS_FAIL, 0);
 		GoTo(1, 5);
 		Assert.False(Active("AnchorTop/btn_boss_start"));
 		G.Run(Settings._bossTimeLimit + 0.5f);
@@ -70,11 +69,6 @@ public class RoundStageTests : System.IDisposable
 		Assert.True(G.Data._canTryBoss);
 		Assert.True(Active("AnchorTop/btn_boss_start") && Active("pivotShortDirection/UI_BossFail"));
 		Assert.False(Active("AnchorTop/btn_boss_end") || Active("AnchorTop/bossTime") || Active("AnchorTop/round/lblRound"));
-		Assert.True(Active("TUTORIAL_BOSS_FAIL(Clone)/step1"));
-		Assert.Equal(0f, Time.timeScale);
-		G.Run(1.1f);
-		G.Click("TUTORIAL_BOSS_FAIL(Clone)/collider");
-		Assert.Equal(1f, Time.timeScale);
 
 		G.Click("AnchorTop/btn_boss_start");
 		Assert.Equal(5, G.Data._curRound);

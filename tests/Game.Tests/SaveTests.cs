@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,7 +11,7 @@ public class SaveTests
 	{
 		G.Scene.Rebirth(true);
 		G.Scene.StopAllCoroutines();
-		foreach (string key in new[] { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL })
+		foreach (string key in G.TutorialKeys)
 			PlayerPrefs.SetInt(key, 1);
 		PlayerPrefs.SetString(PlayerPrefabsKey.INGAME_DATA, json);
 		G.Scene.Initialize();
@@ -143,14 +142,17 @@ public class SaveTests
 		Assert.Equal(0, G.Data._goldBucket);
 		Assert.Null(G.Find("AnchorTop/goldBucket"));
 
-		foreach (long away in new long[] { 3600, 10 * TimeManager.DAY_SEC })
+		// stage 1 round 1: 3 enemies (StageSpawnInfo) x baseGold 3 (EnemyInfo) = 9 gold; their 3 x baseHp 10 = 30 HP fall
+		// to a level-1 unit (attackPower 10 each 1.0 s, UnitInfo) in under _minAutoGoldClearRoundSec, so a round counts 20 s.
+		// 1 h: 3600 / 20 = 180 rounds x _goldBucketRatio 0.5 x 9 = 810;
+		// 10 days: capped at min(_maxAutoGoldClearRound 500, _maxAutoGoldTime 8 h / 20 s = 1440) = 500 rounds x 9 = 4500
+		long[] away = { 3600, 10 * TimeManager.DAY_SEC };
+		double[] bucket = { 810, 4500 };
+		for (int i = 0; i < away.Length; i++)
 		{
-			PauseFor(away);
-			double dps = G.Scene._lstUnit.Sum(u => u.GetDps());
-			double killAllSec = Math.Max(Settings._minAutoGoldClearRoundSec, gameutil.GetEnemyTotalHP(G.Data._curStage, G.Data._curRound) / dps);
-			double rounds = Math.Min(away / killAllSec * Settings._goldBucketRatio, Math.Min(Settings._maxAutoGoldClearRound, Settings._maxAutoGoldTime / killAllSec));
+			PauseFor(away[i]);
 			EngineLoop.SendApplicationPause(false);
-			Assert.Equal(StageHelper.GetEnemyTotalGold() * rounds, G.Data._goldBucket, 6);
+			Assert.Equal(bucket[i], G.Data._goldBucket, 6);
 		}
 	}
 }

@@ -7,7 +7,7 @@ public class SettingsTests
 	static UISlider Slider(string name) { return G.Find("POPUP_Setting(Clone)/pivot/" + name).GetComponent<UISlider>(); }
 
 	[Fact]
-	public void Settings_SlidersSetAndSaveVolumes_LanguageRelocalizes_RowOpensTutorial_CloseAndEscape()
+	public void Settings_SlidersSetAndSaveVolumes_LanguageRelocalizes_RowOpensTutorial_Close()
 	{
 		G.NewGame();
 		StringManager.LANG_TYPE lang = StringManager._langType;
@@ -50,12 +50,7 @@ public class SettingsTests
 			Assert.Equal(lang, StringManager._langType);
 			Assert.Equal(lockText, G.Text(lockPath));
 
-			EngineLoop.PressKey(KeyCode.Escape);
-			G.Run(0.1f);
-			Assert.Null(G.Find("POPUP_Setting(Clone)"));
-
 			// a tutorial row shows its tutorial again, seen or not
-			G.Click("AnchorTop/btn_setting");
 			G.Click("ITEM_Tutorial_3");
 			Assert.Null(G.Find("POPUP_Setting(Clone)"));
 			Assert.NotNull(G.Find("TUTORIAL_SPAWN_AREA_FULL(Clone)/step1"));

@@ -4,19 +4,17 @@ using Xunit;
 // Job 14: tutorials (TutorialHelper, UI_TutorialTouch).
 public class TutorialTests
 {
-	static readonly string[] s_Keys = { PlayerPrefabsKey.TUTORIAL_MENU_DESC, PlayerPrefabsKey.TUTORIAL_AREA_DESC, PlayerPrefabsKey.TUTORIAL_SPAWN_AREA_FULL, PlayerPrefabsKey.TUTORIAL_BOSS_FAIL };
-
 	// the flags a new player has, and the game's own events listened to again
 	static void Unseen(params string[] keep)
 	{
-		foreach (string key in s_Keys)
+		foreach (string key in G.TutorialKeys)
 			PlayerPrefs.SetInt(key, System.Array.IndexOf(keep, key) >= 0 ? 1 : 0);
 		TutorialHelper.Initialize();
 	}
 
 	static void Done()
 	{
-		foreach (string key in s_Keys) PlayerPrefs.SetInt(key, 1);
+		foreach (string key in G.TutorialKeys) PlayerPrefs.SetInt(key, 1);
 		Time.timeScale = 1f;
 		G.NewGame();
 	}
