@@ -1,26 +1,22 @@
 // Stand-in for the Google Mobile Ads (AdMob) Unity plugin: a plain ad service where no ad
 // loads and none is ready. LoadAd raises OnAdFailedToLoad ("No fill") at once.
-// Only a test's own call of the hooks marked "tests only" makes one ad ready:
+// Setting ADS_FILL (environment, any non-empty value): each LoadAd fills instead, raising
+// OnAdLoaded, and the ad is ready (a reward video that rewards when shown).
+// Only a test's own call of the hooks marked "tests only" makes one ad ready otherwise:
 //   RewardBasedVideoAd.SetReadyForTest(bool? rewarded)  - true: the next Show rewards,
 //       false: it closes without reward, null: no ad ready again;
 //   InterstitialAd.SetReadyForTest(bool ready).
-// A ready ad raises OnAdLoaded when made ready; Show then raises, at once and in the SDK's
-// order, OnAdOpening, (OnAdStarted, OnAdRewarded for a reward video,) OnAdClosed, and the
-// ad is used up. Nothing in the game or the host calls the hooks.
+// Show then raises, at once and in the SDK's order, OnAdOpening, (OnAdRewarded for a reward
+// video,) OnAdClosed, and the ad is used up. Nothing in the game or the host calls the hooks.
 using System;
-using System.Collections.Generic;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public enum AdPosition { Bottom }
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        public AdSize(int width, int height) { Width = width; Height = height; }
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public class AdRequest
@@ -38,13 +34,12 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
-    static class NoFill
+    static class Fill
     {
-        public static AdFailedToLoadEventArgs Args() { return new AdFailedToLoadEventArgs { Message = "No fill" }; }
+        public static bool On { get { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ADS_FILL")); } }
+        public static AdFailedToLoadEventArgs NoFillArgs() { return new AdFailedToLoadEventArgs { Message = "No fill" }; }
     }
 
     public class BannerView
@@ -57,17 +52,19 @@ namespace GoogleMobileAds.Api
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
-        // a banner never fills here
-        public void LoadAd(AdRequest request) { if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, NoFill.Args()); }
+        // a banner fills only with ADS_FILL; it is never tapped here
+        public void LoadAd(AdRequest request)
+        {
+            if (Fill.On) { if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty); }
+            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, Fill.NoFillArgs());
+        }
         public void Show() { }
         public void Hide() { }
-        public void Destroy() { }
     }
 
     public class InterstitialAd
     {
         static bool sReady;                                   // one interstitial in stock, shared
-        static readonly List<InterstitialAd> sLive = new List<InterstitialAd>();
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -75,12 +72,13 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        public InterstitialAd(string adUnitId) { sLive.Add(this); }
+        public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request)
         {
+            if (Fill.On) sReady = true;
             if (sReady) { if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty); }
-            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, NoFill.Args());
+            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, Fill.NoFillArgs());
         }
 
         public bool IsLoaded() { return sReady; }
@@ -93,17 +91,8 @@ namespace GoogleMobileAds.Api
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
 
-        public void Destroy() { sLive.Remove(this); }
-
-        /// <summary>For tests only: makes one interstitial ready (OnAdLoaded on each live
-        /// InterstitialAd), or none with false.</summary>
-        public static void SetReadyForTest(bool ready)
-        {
-            sReady = ready;
-            if (!ready) return;
-            foreach (InterstitialAd ad in sLive.ToArray())
-                if (ad.OnAdLoaded != null) ad.OnAdLoaded(ad, EventArgs.Empty);
-        }
+        /// <summary>For tests only: makes one interstitial ready, or none with false.</summary>
+        public static void SetReadyForTest(bool ready) { sReady = ready; }
     }
 
     public class RewardBasedVideoAd
@@ -116,7 +105,6 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
@@ -125,8 +113,9 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
+            if (Fill.On) mReady = true;
             if (mReady.HasValue) { if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty); }
-            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, NoFill.Args());
+            else if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, Fill.NoFillArgs());
         }
 
         public bool IsLoaded() { return mReady.HasValue; }
@@ -137,17 +126,12 @@ namespace GoogleMobileAds.Api
             bool rewarded = mReady.Value;
             mReady = null;
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
-            if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
-            if (rewarded && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
+            if (rewarded && OnAdRewarded != null) OnAdRewarded(this, new Reward());
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
 
-        /// <summary>For tests only: makes one reward video ready (raises OnAdLoaded): with true
-        /// its Show rewards, with false it closes unrewarded; null leaves no video ready.</summary>
-        public static void SetReadyForTest(bool? rewarded)
-        {
-            instance.mReady = rewarded;
-            if (rewarded.HasValue && instance.OnAdLoaded != null) instance.OnAdLoaded(instance, EventArgs.Empty);
-        }
+        /// <summary>For tests only: makes one reward video ready: with true its Show rewards,
+        /// with false it closes unrewarded; null leaves no video ready.</summary>
+        public static void SetReadyForTest(bool? rewarded) { instance.mReady = rewarded; }
     }
 }

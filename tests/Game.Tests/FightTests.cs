@@ -13,8 +13,8 @@ public class FightTests : System.IDisposable
 	[Fact]
 	public void Units_SpawnOnASpawnBlockFireAndAKillPaysGoldByCoin()
 	{
+		UnityEngine.Random.InitState(5);	// before the new game rolls round 1's monsters: no mimic
 		G.NewGame();
-		UnityEngine.Random.InitState(5);
 		Assert.True(G.RunUntil(() => Live() == 1, 5f), "no unit spawned");
 		Unit unit = G.Scene._lstUnit.Find(u => u._state != Unit.STATE.NONE);
 		Assert.Equal(BLOCK_TYPE.UNIT_SPAWN, unit._block._blockInfo.type);
