@@ -5,7 +5,7 @@
 //   click PATH          SendMessage("OnClick") to the first active GameObject whose path ends with PATH, then a frame
 //   slide PATH VALUE    what dragging an NGUI slider's thumb does: sets the value (0..1) of the UISlider at PATH, then a frame
 //   drag X1 Y1 X2 Y2    mouse down at screen point 1, moved over 10 frames, up at point 2 (the game's InputManager reads it)
-//   key NAME            a KeyCode (Escape, F11, ...) pressed for one frame
+//   key NAME            a KeyCode (Escape, F10, F11) pressed for one frame
 //   pause / resume      OnApplicationPause(true / false) to every behaviour, as the phone's OS does
 //   show                the screen as text: active labels (screen x,y, path, text), sprites set, sliders, objects with a UIEventListener
 //   quit

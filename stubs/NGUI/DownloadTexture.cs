@@ -1,28 +1,22 @@
-// Stand-in for NGUI's DownloadTexture: when started, and whenever url is set after that,
-// it fetches url through WWW and keeps the texture (nothing is drawn).
+// Stand-in for NGUI's DownloadTexture: when started, it fetches url through WWW and keeps
+// the texture (nothing is drawn).
 using System.Collections;
 using UnityEngine;
 
 public class DownloadTexture : MonoBehaviour
 {
     [SerializeField] string mUrl;
-    bool mStarted;
 
     public Texture2D texture { get; private set; }
 
     public string url
     {
         get { return mUrl; }
-        set
-        {
-            mUrl = value;
-            if (mStarted && enabled && gameObject.activeInHierarchy) StartCoroutine(Fetch(value));
-        }
+        set { mUrl = value; }
     }
 
     void Start()
     {
-        mStarted = true;
         StartCoroutine(Fetch(mUrl));
     }
 
@@ -31,7 +25,7 @@ public class DownloadTexture : MonoBehaviour
         if (string.IsNullOrEmpty(from)) yield break;
         WWW www = new WWW(from);
         while (!www.isDone) yield return null;
-        if (from == mUrl && string.IsNullOrEmpty(www.error)) texture = www.texture;
+        if (string.IsNullOrEmpty(www.error)) texture = www.texture;
         www.Dispose();
     }
 }

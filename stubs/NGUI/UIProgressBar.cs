@@ -9,22 +9,18 @@ public class EventDelegate
     public delegate void Callback();
 
     Callback mCallback;
-    public bool oneShot = false;
 
     public EventDelegate(Callback call) { mCallback = call; }
 
     public void Execute() { if (mCallback != null) mCallback(); }
 
     // NGUI does not add the same callback twice
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
     {
         if (list == null || callback == null) return null;
         foreach (EventDelegate del in list)
             if (del != null && del.mCallback != null && del.mCallback.Equals(callback)) return del;
         EventDelegate ed = new EventDelegate(callback);
-        ed.oneShot = oneShot;
         list.Add(ed);
         return ed;
     }
@@ -38,15 +34,13 @@ public class EventDelegate
             if (del == null) { ++i; continue; }
             del.Execute();
             if (i >= list.Count || list[i] != del) continue; // the callback changed the list
-            if (del.oneShot) list.RemoveAt(i); else ++i;
+            ++i;
         }
     }
 }
 
 public class UIProgressBar : MonoBehaviour
 {
-    public static UIProgressBar current;
-
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] protected float mValue = 1f;
@@ -59,13 +53,7 @@ public class UIProgressBar : MonoBehaviour
             float val = Mathf.Clamp01(value);
             if (mValue == val) return;
             mValue = val;
-            if (enabled && gameObject.activeInHierarchy)
-            {
-                UIProgressBar before = current;
-                current = this;
-                try { EventDelegate.Execute(onChange); }
-                finally { current = before; }
-            }
+            if (enabled && gameObject.activeInHierarchy) EventDelegate.Execute(onChange);
         }
     }
 }

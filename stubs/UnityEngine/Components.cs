@@ -8,10 +8,8 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -39,31 +37,26 @@ namespace UnityEngine
 	{
 		public Vector3 origin, direction;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-		public Vector3 GetPoint(float distance) { return origin + direction * distance; }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public float distance;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collider : Component
 	{
-		public bool enabled = true;
 	}
 
 	public sealed class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 	}
 
 	public static class Physics
 	{
-		// hits the enabled BoxColliders of active scene objects that the ray's line passes through (box about the
+		// hits the BoxColliders of active scene objects that the ray's line passes through (box about the
 		// world position, size times lossy scale, no rotation); nearest entry first, then the smaller box.
 		// Unlike Unity, a box holding the ray's origin or behind it counts too (2D scenes often sit at the camera's z).
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
@@ -74,9 +67,8 @@ namespace UnityEngine
 			foreach (GameObject root in EngineLoop.Roots)
 				foreach (BoxCollider box in root.GetComponentsInChildren<BoxCollider>())
 				{
-					if (!box.enabled) continue;
 					Vector3 s = box.transform.lossyScale;
-					Vector3 c = box.transform.position + Vector3.Scale(s, box.center);
+					Vector3 c = box.transform.position;
 					Vector3 h = Vector3.Scale(s, box.size) * 0.5f;
 					h = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z));
 					if (!Slab(ray.origin.x, ray.direction.x, c.x, h.x, out float n0, out float f0)
@@ -88,7 +80,7 @@ namespace UnityEngine
 					best = near;
 					bestArea = area;
 					hit = true;
-					hitInfo = new RaycastHit { collider = box, distance = near, point = ray.GetPoint(near) };
+					hitInfo = new RaycastHit { collider = box };
 				}
 			return hit;
 		}
@@ -105,35 +97,30 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public sealed class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
 	}
 
 	public sealed class AnimationState
 	{
 		public AnimationClip clip;
-		public string name;
 		public float time;
-		public float speed = 1f;
 		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
 	}
 
-	// plays a clip for its length in scaled time (Loop, PingPong, ClampForever: until Stop); stops when disabled
+	// plays a clip for its length in scaled time (Loop: until Stop); stops when disabled
 	public sealed class Animation : Behaviour
 	{
 		[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
-		[SerializeField] AnimationClip m_Clip;
 		public WrapMode wrapMode;
-		public bool playAutomatically;	// Unity's default is true; here false unless the prefab sets it
 		[NonSerialized] Dictionary<string, AnimationState> m_States;
 		[NonSerialized] AnimationState m_Playing;
 
-		public AnimationClip clip { get { return m_Clip ?? (clips.Count > 0 ? clips[0] : null); } set { m_Clip = value; } }
+		public AnimationClip clip { get { return clips.Count > 0 ? clips[0] : null; } }
 		public bool isPlaying { get { return m_Playing != null; } }
 
 		public AnimationState this[string name]
@@ -144,7 +131,7 @@ namespace UnityEngine
 				{
 					m_States = new Dictionary<string, AnimationState>();
 					foreach (AnimationClip c in clips)
-						m_States[c.name] = new AnimationState { clip = c, name = c.name, wrapMode = c.wrapMode };
+						m_States[c.name] = new AnimationState { clip = c };
 				}
 				return m_States.TryGetValue(name, out AnimationState s) ? s : null;
 			}
@@ -162,7 +149,7 @@ namespace UnityEngine
 			if (!gameObject.activeInHierarchy) return false;
 			if (m_Playing != null && m_Playing != s) m_Playing.time = 0f;
 			s.time = 0f;
-			if (s.clip.wrapMode == WrapMode.Default) s.wrapMode = wrapMode;
+			s.wrapMode = wrapMode;
 			m_Playing = s;
 			return true;
 		}
@@ -176,54 +163,29 @@ namespace UnityEngine
 		void Update()
 		{
 			if (m_Playing == null) return;
-			m_Playing.time += Time.deltaTime * m_Playing.speed;
-			WrapMode w = m_Playing.wrapMode;
-			if (w != WrapMode.Loop && w != WrapMode.PingPong && w != WrapMode.ClampForever && m_Playing.time >= m_Playing.length) Stop();
+			m_Playing.time += Time.deltaTime;
+			if (m_Playing.wrapMode != WrapMode.Loop && m_Playing.time >= m_Playing.length) Stop();
 		}
 
-		void OnEnable() { if (playAutomatically) Play(); }
 		void OnDisable() { Stop(); }
 	}
 
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-	}
-
-	public sealed class SpriteRenderer : Renderer
+	public sealed class SpriteRenderer : Component
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
 	}
 
-	public class Texture : Object
+	public sealed class Texture2D : Object
 	{
-		public int width, height;
-	}
-
-	public sealed class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
-		// the size from a PNG header, else 0x0 (nothing is decoded)
-		internal static Texture2D FromBytes(byte[] data, string name)
-		{
-			bool png = data != null && data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
-			var t = new Texture2D(png ? Big(data, 16) : 0, png ? Big(data, 20) : 0);
-			t.name = name;
-			return t;
-		}
-		static int Big(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 	}
 
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture;
 	}
 
 	public sealed class AudioClip : Object
 	{
-		public float length;
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -232,11 +194,9 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		[NonSerialized] bool m_Playing;
 
-		public bool isPlaying { get { return m_Playing; } }
-		public void Play() { m_Playing = clip != null; }
-		public void Stop() { m_Playing = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
@@ -245,10 +205,8 @@ namespace UnityEngine
 	{
 		[SerializeField] string m_Text;
 
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Text = text; }
 		public string text { get { return m_Text; } }
-		public override string ToString() { return m_Text; }
 	}
 
 	// keeps duration and start lifetime (Unity's defaults: 5 s each); emits nothing
@@ -263,8 +221,8 @@ namespace UnityEngine
 		{
 			readonly ParticleSystem m_System;
 			internal MainModule(ParticleSystem system) { m_System = system; }
-			public float duration { get { return m_System.duration; } set { m_System.duration = value; } }
-			public float startLifetimeMultiplier { get { return m_System.startLifetime; } set { m_System.startLifetime = value; } }
+			public float duration { get { return m_System.duration; } }
+			public float startLifetimeMultiplier { get { return m_System.startLifetime; } }
 		}
 	}
 }

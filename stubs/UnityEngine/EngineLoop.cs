@@ -2,7 +2,7 @@
 //
 // Host API (all static, main thread only):
 //   EngineLoop.Step(float dt)                   one frame of dt seconds (unscaled): Time advances (deltaTime = dt * timeScale),
-//                                              Start of new behaviours, Update, coroutines resume, LateUpdate, destroys happen
+//                                              Start of new behaviours, Update, coroutines resume, destroys happen
 //   EngineLoop.SetMouse(float x, float y, bool pressed)   mouse for the next frames (screen pixels, 720x1280, origin bottom-left);
 //                                              GetMouseButtonDown/Up(0) are true in the frame where pressed changes
 //   EngineLoop.PressKey(KeyCode key)            Input.GetKeyDown(key) is true in the next frame only
@@ -62,8 +62,6 @@ namespace UnityEngine
 				Call(b, "Update");
 			}
 			Coroutine.ResumeAll();
-			foreach (Behaviour b in s_Behaviours.ToArray())
-				if (!b.m_Destroyed && b.m_OnEnableCalled && b.m_Started) Call(b, "LateUpdate");
 			ProcessDestroys();
 			Input.EndFrame();
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
@@ -163,8 +161,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 				if (c is Behaviour b && b.m_OnEnableCalled) { b.m_OnEnableCalled = false; Call(b, "OnDisable"); }
 			}
-			foreach (Component c in comps)
-				if (c is Behaviour b && b.m_Awoken) Call(b, "OnDestroy");
 			if (go != null)
 			{
 				if (go.transform.m_Parent != null) go.transform.m_Parent.m_Children.Remove(go.transform);
@@ -283,21 +279,11 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		Mouse0 = 323, Mouse1, Mouse2,
-	}
+	public enum KeyCode { Escape = 27, F10 = 291, F11 = 292 }
 }

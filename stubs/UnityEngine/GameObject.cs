@@ -116,8 +116,6 @@ namespace UnityEngine
 				child.m_GameObject.CollectInChildren(list, includeInactive);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// calls the method of that name (any visibility) on every MonoBehaviour of this GameObject, enabled or not;
@@ -137,32 +135,24 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		// an active scene GameObject by name, or by path ("a/b"; "/a/b" from a root)
+		// an active scene GameObject by name
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject root in EngineLoop.Roots)
 			{
-				GameObject found = FindIn(root, parts, name.StartsWith("/"));
+				GameObject found = FindIn(root, name);
 				if (found != null) return found;
 			}
 			return null;
 		}
 
-		static GameObject FindIn(GameObject go, string[] parts, bool rootOnly)
+		static GameObject FindIn(GameObject go, string name)
 		{
 			if (!go.activeInHierarchy) return null;
-			if (go.m_Name == parts[parts.Length - 1])
-			{
-				Transform t = go.m_Transform;
-				int i = parts.Length - 2;
-				for (; i >= 0 && t.m_Parent != null && t.m_Parent.m_GameObject.m_Name == parts[i]; i--) t = t.m_Parent;
-				if (i < 0 && (!rootOnly || t.m_Parent == null)) return go;
-			}
-			if (rootOnly && parts.Length == 1) return null;
+			if (go.m_Name == name) return go;
 			foreach (Transform child in go.m_Transform.m_Children)
 			{
-				GameObject found = FindIn(child.m_GameObject, parts, rootOnly);
+				GameObject found = FindIn(child.m_GameObject, name);
 				if (found != null) return found;
 			}
 			return null;
@@ -178,19 +168,12 @@ namespace UnityEngine
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 	}
 
-	// Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy are found by reflection (any visibility)
+	// Awake, OnEnable, Start, Update, OnDisable are found by reflection (any visibility)
 	public class Behaviour : Component
 	{
 		internal bool m_Enabled = true;

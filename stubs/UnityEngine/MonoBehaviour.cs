@@ -26,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(IEnumerator routine) { Stop(c => c.m_Root == routine); }
-		public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
 		public void StopCoroutine(string methodName) { Stop(c => c.m_Method == methodName); }
 		public void StopAllCoroutines() { Stop(c => true); }
 
@@ -131,7 +130,6 @@ namespace UnityEngine
 		{
 			if (m_Wait is WaitForSeconds) return Time.s_Time >= m_ResumeAt;
 			if (m_Wait is CustomYieldInstruction c) return !c.keepWaiting;
-			if (m_Wait is Coroutine co) return co.m_Done;
 			return true;
 		}
 

@@ -36,7 +36,6 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 
@@ -60,14 +59,7 @@ namespace UnityEngine
 		static Object Clone(Object original, Transform parent)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src == null)
-			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.m_Id = ++s_NextId;
-				copy.m_Name = original.m_Name + "(Clone)";
-				return copy;
-			}
+			GameObject src = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject go = CloneTree(src, map);
 			go.m_Name = src.m_Name + "(Clone)";

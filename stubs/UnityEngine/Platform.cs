@@ -28,12 +28,11 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isEditor { get { return true; } }
-		public static bool isPlaying { get { return true; } }
 		public static string identifier { get { return "com.torterix.dragdefence"; } }
 		public static string version { get { return "1.0.0"; } }
 		public static int targetFrameRate { get; set; } = -1;
 
-		// from the environment (LC_ALL, else LANG): ko* Korean, ja* Japanese, zh* Chinese, else English
+		// from the environment (LC_ALL, else LANG): ko* Korean, else English
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -41,8 +40,6 @@ namespace UnityEngine
 				string lang = Environment.GetEnvironmentVariable("LC_ALL");
 				if (string.IsNullOrEmpty(lang)) lang = Environment.GetEnvironmentVariable("LANG") ?? "";
 				if (lang.StartsWith("ko")) return SystemLanguage.Korean;
-				if (lang.StartsWith("ja")) return SystemLanguage.Japanese;
-				if (lang.StartsWith("zh")) return SystemLanguage.Chinese;
 				return SystemLanguage.English;
 			}
 		}
@@ -74,5 +71,5 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
+	public enum SystemLanguage { English = 10, Korean = 23 }
 }

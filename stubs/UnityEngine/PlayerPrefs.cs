@@ -56,7 +56,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Set(key, new JValue(value)); }
 		public static void SetFloat(string key, float value) { Set(key, new JValue((double)value)); }
 		public static void SetString(string key, string value) { Set(key, new JValue(value ?? "")); }
-		public static bool HasKey(string key) { return Data[key] != null; }
 		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
 		public static void DeleteAll() { Data.RemoveAll(); Save(); }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine: Resources.Load from the folder Resources/ next to the program (AppContext.BaseDirectory):
-// `path` or `path.EXT` (case-insensitive); .prefab -> GameObject asset (the prefab reader below), .json/.txt/.bytes ->
-// TextAsset, .wav/.mp3/.ogg -> AudioClip, .png/.jpg -> Sprite (or Texture2D when asked for one). Missing: null.
+// `path` or `path.EXT` (case-insensitive); .prefab -> GameObject asset (the prefab reader below), .json/.txt ->
+// TextAsset, .wav -> AudioClip, .png -> Sprite. Missing: null.
 // Assets are cached: a prefab is read once and stays outside the scene (no callbacks, not found by Find);
 // Instantiate makes the live copy.
 using System;
@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -17,7 +16,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, List<string>> s_Index;
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
-		static readonly string[] s_Order = { ".prefab", ".json", ".txt", ".bytes", ".wav", ".mp3", ".ogg", ".png", ".jpg" };
+		static readonly string[] s_Order = { ".prefab", ".json", ".txt", ".wav", ".png" };
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -30,8 +29,7 @@ namespace UnityEngine
 				foreach (string file in files)
 				{
 					if (!file.EndsWith(ext, StringComparison.OrdinalIgnoreCase)) continue;
-					string key = file + "|" + (type == typeof(Texture2D) || type == typeof(Texture) ? "tex" : "");
-					if (!s_Cache.TryGetValue(key, out Object asset)) s_Cache[key] = asset = Read(file, ext, type);
+					if (!s_Cache.TryGetValue(file, out Object asset)) s_Cache[file] = asset = Read(file, ext);
 					if (asset != null && type.IsInstanceOfType(asset)) return asset;
 				}
 			return null;
@@ -54,37 +52,32 @@ namespace UnityEngine
 			}
 		}
 
-		static Object Read(string file, string ext, Type type)
+		static Object Read(string file, string ext)
 		{
-			string name = Path.GetFileNameWithoutExtension(file);
 			Object asset;
 			switch (ext)
 			{
 				case ".prefab": return PrefabReader.Read(file);
-				case ".json": case ".txt": case ".bytes": asset = new TextAsset(File.ReadAllText(file)); break;
-				case ".wav": case ".mp3": case ".ogg": asset = new AudioClip(); break;
-				default:
-					Texture2D tex = Texture2D.FromBytes(File.ReadAllBytes(file), name);
-					asset = type == typeof(Texture2D) || type == typeof(Texture) ? tex : new Sprite { texture = tex };
-					break;
+				case ".json": case ".txt": asset = new TextAsset(File.ReadAllText(file)); break;
+				case ".wav": asset = new AudioClip(); break;
+				default: asset = new Sprite(); break;
 			}
-			asset.name = name;
+			asset.name = Path.GetFileNameWithoutExtension(file);
 			return asset;
 		}
 	}
 
 	// Prefab files: one line an object, children after their parent, in child order.
-	//   # a comment (also after whitespace)          blank lines are ignored
+	//   # a comment                                  blank lines are ignored
 	//   .                      Comp Comp(field=value, field=value)     the root (named after the file)
 	//   pivot/btn_close                                                a path below the root; missing parents are made
-	//   !pivot/panel           UIGrid(cellWidth=100)                   `!` before the path: the object starts inactive
-	//   body   Animation(clips=Pop1:0.3|Fire:0.2:Loop, playAutomatically=true)
-	//   floor  BoxCollider(size=720/1280/1) pos=0/0/10 scale=2/2/1 rot=0/0/90   pos/scale/rot: local position, scale, euler angles
+	//   !pivot/panel           UIGrid(cellHeight=40)                   `!` before the path: the object starts inactive
+	//   body   Animation(clips=Pop1:0.3|Close1:0.3)
+	//   floor  BoxCollider(size=720/1280/1) pos=0/0/10                 pos: the local position
 	// A component is a type name (game types, NGUI types, UnityEngine types), optionally with fields or properties in
 	// brackets, separated by commas or spaces; a line may name a path again to add more. Values: numbers, words
-	// (strings, enum names, true/false), "quoted text", x/y/z vectors (Vector2, Vector3, Color r/g/b/a or #RRGGBBAA),
-	// `|` between list or array items, Name:length[:WrapMode] for an AnimationClip, and a Resources path for a
-	// GameObject, asset or component field (e.g. PrefabInstance(_prefab=Prefab/UI/UI_CoolTime) for a GameObject field).
+	// (strings, enum names), x/y/z vectors (Vector3), `|` between list items, Name:length for an AnimationClip, and a
+	// Resources path for a GameObject or asset field (e.g. PrefabInstance(_prefab=Prefab/UI/UI_CoolTime)).
 	// Components are added without Awake/OnEnable (the asset is outside the scene); Instantiate's copy runs them.
 	internal static class PrefabReader
 	{
@@ -101,7 +94,6 @@ namespace UnityEngine
 				s_Where = file + ":" + (i + 1);
 				string line = lines[i];
 				int hash = line.IndexOf('#');
-				while (hash > 0 && !char.IsWhiteSpace(line[hash - 1])) hash = line.IndexOf('#', hash + 1);
 				if (hash >= 0) line = line.Substring(0, hash);
 				line = line.Trim();
 				if (line.Length == 0) continue;
@@ -147,17 +139,16 @@ namespace UnityEngine
 				if (i < s.Length && s[i] == '=')
 				{
 					string value = Token(s, ref i, true);
-					Set(go.transform, name == "pos" ? "localPosition" : name == "scale" ? "localScale" : name == "rot" ? "localEulerAngles" : name, value);
+					Set(go.transform, name == "pos" ? "localPosition" : name, value);
 					continue;
 				}
 				Type type = FindType(name);
 				if (type == null) throw new Exception("unknown component type '" + name + "'");
-				Component c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+				Component c = go.AddComponent(type);
 				if (i < s.Length && s[i] == '(')
 				{
-					int close = i + 1;
-					for (bool quoted = false; close < s.Length && (quoted || s[close] != ')'); close++)
-						if (s[close] == '"') quoted = !quoted;
+					int close = s.IndexOf(')', i);
+					if (close < 0) close = s.Length;
 					string inner = s.Substring(i + 1, close - i - 1);
 					i = close + 1;
 					for (int j = 0; ;)
@@ -175,19 +166,10 @@ namespace UnityEngine
 			}
 		}
 
-		// the value after '=' at s[i]: "quoted" or up to whitespace (or ',' inside brackets)
+		// the value after '=' at s[i]: up to whitespace (or ',' inside brackets)
 		static string Token(string s, ref int i, bool outside)
 		{
-			i++;
-			if (i < s.Length && s[i] == '"')
-			{
-				int close = s.IndexOf('"', i + 1);
-				if (close < 0) close = s.Length;
-				string quoted = s.Substring(i + 1, close - i - 1);
-				i = close + 1;
-				return quoted;
-			}
-			int start = i;
+			int start = ++i;
 			while (i < s.Length && !char.IsWhiteSpace(s[i]) && (outside || s[i] != ',')) i++;
 			return s.Substring(start, i - start);
 		}
@@ -223,38 +205,20 @@ namespace UnityEngine
 		{
 			if (type == typeof(string)) return s;
 			if (type.IsEnum) return Enum.Parse(type, s, true);
-			if (type == typeof(bool)) return s == "1" || bool.Parse(s);
 			if (type.IsPrimitive) return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
 			string[] p = s.Split('/');
-			if (type == typeof(Vector2)) return new Vector2(F(p[0]), p.Length > 1 ? F(p[1]) : 0f);
-			if (type == typeof(Vector3)) return new Vector3(F(p[0]), p.Length > 1 ? F(p[1]) : 0f, p.Length > 2 ? F(p[2]) : 0f);
-			if (type == typeof(Color) && s.StartsWith("#"))
-			{
-				uint v = uint.Parse(s.Substring(1).PadRight(8, 'F'), NumberStyles.HexNumber);
-				return (Color)new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
-			}
-			if (type == typeof(Color)) return new Color(F(p[0]), F(p[1]), F(p[2]), p.Length > 3 ? F(p[3]) : 1f);
+			if (type == typeof(Vector3)) return new Vector3(F(p[0]), F(p[1]), F(p[2]));
 			Type element = Serial.ElementType(type);
 			if (element != null)
 			{
-				string[] items = s.Length == 0 ? new string[0] : s.Split('|');
-				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-				foreach (string item in items) list.Add(Convert(item, element));
-				if (!type.IsArray) return list;
-				Array a = Array.CreateInstance(element, list.Count);
-				list.CopyTo(a, 0);
-				return a;
+				var list = (IList)Activator.CreateInstance(type);
+				foreach (string item in s.Split('|')) list.Add(Convert(item, element));
+				return list;
 			}
 			if (type == typeof(AnimationClip))
 			{
 				string[] c = s.Split(':');
-				return new AnimationClip { name = c[0], length = c.Length > 1 ? F(c[1]) : 0f, wrapMode = c.Length > 2 ? (WrapMode)Enum.Parse(typeof(WrapMode), c[2], true) : WrapMode.Default };
-			}
-			if (typeof(Component).IsAssignableFrom(type))
-			{
-				var go = Resources.Load<GameObject>(s);
-				if (go == null) throw new Exception("no prefab '" + s + "'");
-				return go.GetComponent(type);
+				return new AnimationClip { name = c[0], length = F(c[1]) };
 			}
 			if (typeof(Object).IsAssignableFrom(type))
 			{

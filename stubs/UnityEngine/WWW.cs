@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine: WWW, a real GET through HttpClient (file:// URLs read the file at once). The environment
-// variable WWW_URL_MAP ("PREFIX=REPLACEMENT", several separated by ';') rewrites a URL's prefix first, e.g.
+// variable WWW_URL_MAP ("PREFIX=REPLACEMENT") rewrites a URL's prefix first, e.g.
 // WWW_URL_MAP=https://promo.example/=file:///work/main/stubs/promo/ (a relative file:// path is from the working folder).
-// Usable as a coroutine's yield: it waits until done.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -10,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool m_Done;
@@ -19,7 +18,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			string target = MapUrl(url);
 			if (target.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
@@ -48,15 +46,11 @@ namespace UnityEngine
 		{
 			string map = Environment.GetEnvironmentVariable("WWW_URL_MAP");
 			if (string.IsNullOrEmpty(map)) return url;
-			foreach (string entry in map.Split(';'))
-			{
-				int eq = entry.IndexOf('=');
-				if (eq > 0 && url.StartsWith(entry.Substring(0, eq))) return entry.Substring(eq + 1) + url.Substring(eq);
-			}
+			int eq = map.IndexOf('=');
+			if (eq > 0 && url.StartsWith(map.Substring(0, eq))) return map.Substring(eq + 1) + url.Substring(eq);
 			return url;
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return m_Done; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
@@ -69,8 +63,7 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-		public Texture2D texture { get { return Texture2D.FromBytes(bytes, Path.GetFileNameWithoutExtension(url)); } }
-		public override bool keepWaiting { get { return !m_Done; } }
+		public Texture2D texture { get { return new Texture2D(); } }
 		public void Dispose() { }
 	}
 }
