@@ -86,7 +86,7 @@ public static class AchivementHelper
 		};
 		EH.ON_STAGE_CLEAR += (x)=>
 		{
-			if (_stageClear.value+1 < _data._curStage)
+			if (_stageClear.value < _data._curStage)
 			{
 				_stageClear.value = _data._curStage;
 			}

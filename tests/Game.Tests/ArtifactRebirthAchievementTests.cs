@@ -191,9 +191,12 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		ArtifactHelper.Remove(Owned[0]);
 		Assert.Equal(3, Ach(ACHIVEMENT_TYPE.GAIN_ARTIFACT).value);	// the most owned
 
-		G.Data._gold = 150;
+		G.Data._gold = 1500;	// past levels 1 (100) and 2 (1000) at once: an alarm for each
+		Assert.Equal(S.GetAchivementDesc(3, 1), G.Text(alarm));
 		G.Data._gold = 50;
-		Assert.Equal(150, Ach(ACHIVEMENT_TYPE.GAIN_GOLD).value);	// the most held
+		Assert.Equal(1500, Ach(ACHIVEMENT_TYPE.GAIN_GOLD).value);	// the most held
+		G.Run(2.1f);
+		Assert.Equal(S.GetAchivementDesc(3, 2), G.Text(alarm));
 		double spawns = Ach(ACHIVEMENT_TYPE.UNIT_SPAWN).value;
 		G.Scene.SpawnNewUnit();
 		Assert.Equal(spawns + 1, Ach(ACHIVEMENT_TYPE.UNIT_SPAWN).value);

@@ -86,7 +86,9 @@ public class SaveTests
 		G.Click("ITEM_GameMenu_0/shop/btn_buy");
 		Assert.Contains("\"_cash\":0", Saved());
 		G.Data._gas = 77;
+		G.Data._lastPauseSec -= 100;	// an earlier pause's time
 		EngineLoop.SendApplicationPause(true);
+		Assert.Contains("\"_lastPauseSec\":" + G.Data._lastPauseSec + ",", Saved());	// this pause's
 		EngineLoop.SendApplicationPause(false);
 		Assert.Contains("\"_gas\":77", Saved());
 	}

@@ -97,7 +97,7 @@ public class UI_GameMenu : MonoBehaviour
     public void ResetRedBall()
     {
         _c._goNewActive.SetActive(false);
-        _c._goNewPassive.SetActive(true);
+        _c._goNewPassive.SetActive(false);
         _c._goNewArtifact.SetActive(false);
     }
 

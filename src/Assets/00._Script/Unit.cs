@@ -143,7 +143,8 @@ public class Unit : MonoBehaviour
     {
         _c._aniSpawn.Play("Pop1");
         yield return new WaitForSeconds(_c._aniSpawn["Pop1"].length);
-        SetState( STATE.PLAYING );
+        if (_state == STATE.SPAWN)
+            SetState( STATE.PLAYING );
     }
 
     void Update()

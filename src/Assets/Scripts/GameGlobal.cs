@@ -42,8 +42,8 @@ public class GameGlobal : MonoBehaviour
 		if(pause)
 		{
 			_onApplicationPauseTrueTime = TimeManager.GetCurrntUTCTime();
-			SaveIngameData();
 			SaveTicks();
+			SaveIngameData();
 		}
 		else
 		{

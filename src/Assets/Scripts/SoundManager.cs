@@ -67,7 +67,8 @@ public class SoundManager : MonoBehaviour {
 	public void PlayBgm(string path)
 	{
 		AudioClip ac = ResourceManager.Load<AudioClip>(path);
-		StartCoroutine(Co_PlayBgm(ac));
+		StopCoroutine("Co_PlayBgm");
+		StartCoroutine("Co_PlayBgm", ac);
 	}
 
 	IEnumerator Co_PlayBgm(AudioClip ac)
@@ -85,6 +86,7 @@ public class SoundManager : MonoBehaviour {
 		_asBgm.clip = ac;
 		_asBgm.Play();
 
+		curVolume = PlayerPrefs.GetFloat(PlayerPrefabsKey.VOLUME_BGM, Define.DEFAULT_BGM_VOLUME);
 		t = 0;
 		while(t <1)
 		{
@@ -119,7 +121,7 @@ public class SoundManager : MonoBehaviour {
 			AudioSource asSound = _dicAsSound[type][_dicAsSoundCurIndex[type]];
 			asSound.Stop();
 			asSound.pitch = pitch;
-			asSound.PlayOneShot(ac);
+			asSound.PlayOneShot(ac, volumeScale);
 			_dicAsSoundCurIndex[type] ++;
 			if(_dicAsSoundCurIndex[type] > _dicAsSound[type].Length-1)
 			{

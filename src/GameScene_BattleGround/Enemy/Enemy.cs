@@ -322,6 +322,8 @@ public class Enemy : MonoBehaviour
     {
         SetState(STATE.DEAD);
 
+        if (_coRotate != null)
+            StopCoroutine(_coRotate);
         _goIcon.transform.localEulerAngles = _tr.localEulerAngles;
         _tr.localEulerAngles = Vector3.zero;
 

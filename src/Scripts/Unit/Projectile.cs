@@ -98,6 +98,7 @@ public class Projectile : MonoBehaviour
 		Vector3 posMove = Vector3.MoveTowards(_tr.localPosition, _target._tr.localPosition, distance2);
 		if (distance2 >= distance) {
 			OnHit ();
+			return;
 		}
 		_tr.localPosition = posMove;
 	}

@@ -80,6 +80,7 @@ public class AdManager : MonoBehaviour
 
     /** 광고 시청 후 보상을 지급하기 위한 콜백 */
     public CALLBACK_AD_REWARD _callback = null;
+    private bool _isRewarded = false;   //애드몹 리워드 광고가 보상을 줬는지
 
     #region ADMOB
 
@@ -316,6 +317,7 @@ public class AdManager : MonoBehaviour
         _rewardBasedVideoAd = RewardBasedVideoAd.Instance;
         _rewardBasedVideoAd.OnAdRewarded += (sender, args) =>
         {
+            _isRewarded = true;
             StartCoroutine(CoProcessCallbackReward(AD_VENDER_TYPE.GOOGLE_ADMOB));
         };
         // Called when an ad request has successfully loaded.
@@ -339,6 +341,9 @@ public class AdManager : MonoBehaviour
         _rewardBasedVideoAd.OnAdClosed += (sender, args) =>
         {
             WTLog.Log("_rewardBasedVideoAd OnAdClosed event received. sender:" + sender.ToString());
+            if (_isRewarded == false)
+                HandleShowResult(ShowResult.Skipped);
+            _isRewarded = false;
             BlockInput(false);
         };
 

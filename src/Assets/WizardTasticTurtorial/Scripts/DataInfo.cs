@@ -237,6 +237,7 @@ public class User_Achivement
     private double value_ = 0.0;
     public double value {
         set {
+            double oldValue = value_;
             value_ = value;
 
             EH.Send<User_Achivement>(EH.ON_ACHIVEMENT_VALUE_CHANGED, this);
@@ -246,10 +247,10 @@ public class User_Achivement
                 var info = DataManager.Instance.GetAchivementLevelInfo(id, nextLevel);
                 if (info == null) break;
 
-                if (value_ == info.value) {
+                if (value_ >= info.value && oldValue < info.value) {
                     //완료 이벤트
                     EH.Send<AchivementLevelInfo>(EH.ON_ACHIVEMENT_COMPLETED, info);
-                    break;
+                    nextLevel++;
                 } else if (value_ < info.value) {
                     break;
                 } else {

@@ -88,8 +88,8 @@ public class Popup_ArtifactReSell : PopupBase
 		ArtifactGachaInfo		gachaInfo			=	DataManager.Instance._lstArtifactGachaInfo.Find(x=>x.count == prevArtifactCount);
 		if (gachaInfo == null)
 			WTLog.LogError("GetReturnGas failed:" + prevArtifactCount);
-
-		sumGas	+=	gachaInfo.buyGas;
+		else
+			sumGas	+=	gachaInfo.buyGas;
 
 		return sumGas;
 	}

@@ -29,7 +29,8 @@ public class Popup_AchivementAlram : PopupBase
 
 		if (_aniDirection.isPlaying == false)
 		{
-			StartCoroutine(Co_Direction());
+			StopCoroutine("Co_Direction");
+			StartCoroutine("Co_Direction");
 		}
 
 	}
