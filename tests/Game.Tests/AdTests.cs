@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// Job 17: reward ads through AdManager and the interstitial chance on button clicks (InterstitialHelper).
+// Reward ads through AdManager and the interstitial chance on button clicks (InterstitialHelper).
 public class AdTests
 {
 	static void NoAds()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: artifacts, rebirth and achievements, through the artifact tab, their popups and the game's events.
+// Artifacts, rebirth and achievements, through the artifact tab, their popups and the game's events.
 public class ArtifactRebirthAchievementTests : IDisposable
 {
 	// each test leaves a new game behind it, as it found one (its fusion buff and stage do not leak)

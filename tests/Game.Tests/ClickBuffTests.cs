@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// Job 11: click buffs (ClickBuffManager, UserClickBuffInfo, UI_ClickBuff, UI_AdjustedBuff).
+// Click buffs (ClickBuffManager, UserClickBuffInfo, UI_ClickBuff, UI_AdjustedBuff).
 public class ClickBuffTests
 {
 	static List<UserClickBuffInfo> Buffs { get { return ClickBuffManager.Instance._lstUserClickBuffInfo; } }

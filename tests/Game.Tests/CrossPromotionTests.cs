@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 18: the promotion list (stubs/promo/ through WWW_URL_MAP), one picked, the popup.
+// The promotion list (stubs/promo/ through WWW_URL_MAP), one picked, the popup.
 public class CrossPromotionTests
 {
 	static string PromoFolder()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// Job 19: the debug panel (--debug) and the keys F11, F10.
+// The debug panel (--debug) and the keys F11, F10.
 public class DebugTests
 {
 	static List<Unit> LiveUnits() { return G.Scene._lstUnit.Where(u => u._state != Unit.STATE.NONE).ToList(); }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 4: drag and merge through InputManager (the mouse as the host sets it), and auto-drag under a fusion buff or fever time.
+// Drag and merge through InputManager (the mouse as the host sets it), and auto-drag under a fusion buff or fever time.
 public class DragMergeTests : System.IDisposable
 {
 	// leaves a new game behind for whatever test comes next

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 3: units spawn, fire projectiles, hit (critical by chance), kill, and the gold coin pays the wallet.
+// Units spawn, fire projectiles, hit (critical by chance), kill, and the gold coin pays the wallet.
 public class FightTests : System.IDisposable
 {
 	// leaves a new game behind for whatever test comes next

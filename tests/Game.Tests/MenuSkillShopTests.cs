@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the game menu, active skills, passive skills and the shop, through the menu's rows.
+// The game menu, active skills, passive skills and the shop, through the menu's rows.
 public class MenuSkillShopTests : IDisposable
 {
 	// each test leaves a new game behind it, as it found one (its fusion buff and stage do not leak)

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 2: rounds, bosses and stages (GameScene, StageHelper, Enemy, Map, UI_Game).
+// Rounds, bosses and stages (GameScene, StageHelper, Enemy, Map, UI_Game).
 public class RoundStageTests : System.IDisposable
 {
 	// leaves a new game behind for whatever test comes next

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 15: save and continue, offline gold.
+// Save and continue, offline gold.
 public class SaveTests
 {
 	// A restart through the game's own load path: the board cleared as the full reset does it (its start stopped),

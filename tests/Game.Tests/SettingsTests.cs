@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 13: the settings popup (Popup_Setting, SoundManager, StringManager, WT_Localize).
+// The settings popup (Popup_Setting, SoundManager, StringManager, WT_Localize).
 public class SettingsTests
 {
 	static UISlider Slider(string name) { return G.Find("POPUP_Setting(Clone)/pivot/" + name).GetComponent<UISlider>(); }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 16: toasts, wallet toasts and the back button (PopupManager, Popup_Toast, Popup_Wallet, BackButtonController).
+// Toasts, wallet toasts and the back button (PopupManager, Popup_Toast, Popup_Wallet, BackButtonController).
 public class ToastTests
 {
 	static void Escape()

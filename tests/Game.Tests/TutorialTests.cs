@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 14: tutorials (TutorialHelper, UI_TutorialTouch).
+// Tutorials (TutorialHelper, UI_TutorialTouch).
 public class TutorialTests
 {
 	// the flags a new player has, and the game's own events listened to again
