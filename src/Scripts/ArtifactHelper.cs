@@ -111,7 +111,7 @@ public static class ArtifactHelper
 		    WTLog.LogError("GetActiveSkillDecreasedCoolDownValue failed2:"+activeSkillID);
 		    return;
 	    }
-		_dicCooldownDecreaseValue[activeSkillID] = (float)levelInfo.value;
+		_dicCooldownDecreaseValue[activeSkillID] = levelInfo.value;
     }
 
     private static void SetActiveSkillIncreasedDurationValue(int activeSkillID, int level)
@@ -129,6 +129,6 @@ public static class ArtifactHelper
 		    WTLog.LogError("SetActiveSkillIncreasedDurationValue failed2:"+activeSkillID);
 		    return;
 	    }
-	    _dicDurationIncreaseValue[activeSkillID] = (float)levelInfo.value;
+	    _dicDurationIncreaseValue[activeSkillID] = levelInfo.value;
     }
 }

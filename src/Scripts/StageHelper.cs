@@ -190,11 +190,11 @@ public static class StageHelper
 				ArtifactLevelInfo levelInfo = DataManager.Instance.GetArtifactLevelInfo(e.id, e.level);
 				ENEMY_TYPE enemyType = (ENEMY_TYPE)(int)info.arg[ARTIFACT_ARG_TYPE.ENEMY_TYPE];
 				if (enemyType == ENEMY_TYPE.NORMAL) {
-					artifactNormalGoldRatio += (double)levelInfo.value * 0.01d;
+					artifactNormalGoldRatio += levelInfo.value * 0.01d;
 				} else if (enemyType == ENEMY_TYPE.BOSS) {
-					artifactBossGoldRatio += (double)levelInfo.value * 0.01d;
+					artifactBossGoldRatio += levelInfo.value * 0.01d;
 				} else if (enemyType == ENEMY_TYPE.MIMIC) {
-					artifactMimicGoldRatio += (double)levelInfo.value * 0.01d;
+					artifactMimicGoldRatio += levelInfo.value * 0.01d;
 				}
 			}
 		}
@@ -270,11 +270,11 @@ public static class StageHelper
 		int enemyStage = GetEnemyStage (stage);
 		EnemyInfo info = isBoss ? DataManager.Instance._dicEnemyBossInfo [enemyStage] : DataManager.Instance._dicEnemyInfo [enemyStage];
 		// 스테이지별
-		double stageRatio = Math.Pow( (double)DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerStage, (float)(stage-1));
+		double stageRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerStage, stage-1);
 		// 라운드별
-		double roundRatio = Math.Pow( (double)DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerRound, round-1);
+		double roundRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerRound, round-1);
 
-		return (double)info.baseHp * stageRatio * roundRatio;
+		return info.baseHp * stageRatio * roundRatio;
 	}
 	/// <summary>
 	/// 스테이지에 따른 몬스터 번호

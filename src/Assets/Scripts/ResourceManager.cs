@@ -17,11 +17,11 @@ public static class ResourceManager
 		GameObject go = null;
 		if(goParent == null)
 		{
-			go = GameObject.Instantiate(goPrefab) as GameObject;
+			go = GameObject.Instantiate(goPrefab);
 		}
 		else
 		{
-			go = GameObject.Instantiate(goPrefab, goParent.transform) as GameObject;
+			go = GameObject.Instantiate(goPrefab, goParent.transform);
 		}
 		return go;
 	}

@@ -1117,7 +1117,7 @@ public class GameScene : MonoBehaviour
         if (totalDps == 0) yield break;
 
         double killAllSec = Math.Max(Settings._minAutoGoldClearRoundSec, totalHp / totalDps);
-        double mayClearRound = (double)elapsedSec / killAllSec;
+        double mayClearRound = elapsedSec / killAllSec;
         double maxClearRound = Math.Min(Settings._maxAutoGoldClearRound, Settings._maxAutoGoldTime / killAllSec);
 
         double mayGetGold = StageHelper.GetEnemyTotalGold() * mayClearRound * Settings._goldBucketRatio;
