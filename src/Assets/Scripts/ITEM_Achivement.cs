@@ -83,10 +83,8 @@ public class ITEM_Achivement : MonoBehaviour
 		bool completed = _data.level >= info._maxLevel;
 		
 		// 현재 상태를 달성한 레벨 정보
-		int curLevel 	= Mathf.Max( 1, _data.level );
 		int nextLevel 	= Mathf.Min( info._maxLevel, _data.level + 1  );
 
-		AchivementLevelInfo 	levelInfo 	= DataManager.Instance.GetAchivementLevelInfo( _data.id, curLevel );
 		AchivementLevelInfo 	nextInfo	= DataManager.Instance.GetAchivementLevelInfo( _data.id, nextLevel );
 		
 		string curValString 	= gameutil.GetNumberString( _data.value );

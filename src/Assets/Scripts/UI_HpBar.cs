@@ -55,8 +55,6 @@ public class UI_HpBar : MonoBehaviour
 
     public void SetSlider()
     {
-        double ratio = _enemy._hp / _enemy._maxHp;
-        float fRatio = (float)ratio;
         _sld.value = (float)(_enemy._hp / _enemy._maxHp);
     }
 

@@ -620,8 +620,6 @@ public class GameScene : MonoBehaviour
     private double GetEnemyTotalHP(bool includeDead = false)
     {
         double totalHp = 0;
-        int enemyStage = StageHelper.GetEnemyStage(_data._curStage);
-        int enemyId = DataManager.Instance._dicEnemyInfo[enemyStage].id;
         double currentMaxHp = Enemy.GetMaxHP();
         double currentMaxBossHp = Enemy.GetMaxHP(true);
         
@@ -650,7 +648,6 @@ public class GameScene : MonoBehaviour
     public Enemy GetRandomAlivedEnemy()
     {
         int start = util.Random(0, _lstEnemy.Count -1);
-        int enemyStage = StageHelper.GetEnemyStage(StageHelper._curStage);
 
         for(int i = 0;i < _lstEnemy.Count;++i)
         {
@@ -861,7 +858,6 @@ public class GameScene : MonoBehaviour
         {
             if (_data._lstUserAchivement.Find(x => x.id == item.Value.id) != null) continue;
 
-            AchivementInfo achivementInfo = new AchivementInfo();
             User_Achivement userAchivement = new User_Achivement();
             userAchivement.id = item.Value.id;
             userAchivement.level = 0;
