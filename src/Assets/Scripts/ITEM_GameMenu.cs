@@ -219,7 +219,7 @@ public class ITEM_GameMenu : MonoBehaviour
 		else if( shopInfo.type == SHOP_TYPE.SHOP_FUSION )
 		{
 			ClickBuffInfo info = DataManager.Instance._lstClickBuffInfo.Find( x => x.id == shopInfo.value );
-			_c._shop._wtlDesc.Set( StringManager.Instance.Get( shopInfo.desc, info.duration / 60 ) );
+			_c._shop._wtlDesc.Set( StringManager.Instance.Get( shopInfo.desc, info.duration / TimeManager.MIN_SEC ) );
 		}
 
 		if( shopInfo.type == SHOP_TYPE.SHOP_FUSION &&  shopInfo.priceType == 1 )

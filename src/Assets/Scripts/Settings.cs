@@ -9,7 +9,7 @@ public static class Settings
 	public static float	_prefabScale	= 1.4f;
 	public static float _bossTimeLimit	= 30f;
 	public static long	_minAutoGoldTime	= 10;
-	public static double _maxAutoGoldTime	= 8 * 3600;
+	public static double _maxAutoGoldTime	= 8 * TimeManager.HOUR_SEC;
 	public static double _maxAutoGoldClearRound	= 500;
 	public static double _minAutoGoldClearRoundSec= 20;
 	public static float _feverUnitSpawnDuration=0.5f;

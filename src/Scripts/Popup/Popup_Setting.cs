@@ -36,8 +36,8 @@ public class Popup_Setting : PopupBase
 		base.Show (oArg);
 		BindComponent ();
 
-		_sldMusic.value = PlayerPrefs.GetFloat (PlayerPrefabsKey.VOLUME_BGM, 1f);
-		_sldSound.value = PlayerPrefs.GetFloat (PlayerPrefabsKey.VOLUME_SOUND, 1f);
+		_sldMusic.value = PlayerPrefs.GetFloat (PlayerPrefabsKey.VOLUME_BGM, Define.DEFAULT_BGM_VOLUME);
+		_sldSound.value = PlayerPrefs.GetFloat (PlayerPrefabsKey.VOLUME_SOUND, Define.DEFAULT_SOUND_VOLUME);
 		_lblLanguage.text = StringManager.Instance.GetStrLanguage();
 		_lblVer.text = string.Format("Drag defense idle. ver {0}", Application.version);
 	}

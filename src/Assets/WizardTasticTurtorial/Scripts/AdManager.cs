@@ -36,11 +36,11 @@ public class AdColonySetting
 [System.Serializable]
 public class DelaySecSetting
 {
-    public long DELAY_SEC_UNITY_AD = 4 * 60;            //동영상 재생 후 enable 되기까지의 시간        
-    public long DELAY_SEC_GOOGLE_AD_VIDEO = 4 * 60;     //동영상 재생 후 enable 되기까지의 시간
-    public long DELAY_SEC_GOOGLE_AD_INTERSTIAL = 5 * 60;//전면 광고 노출 후 enable 되기까지의 시간
+    public long DELAY_SEC_UNITY_AD = 4 * TimeManager.MIN_SEC;            //동영상 재생 후 enable 되기까지의 시간        
+    public long DELAY_SEC_GOOGLE_AD_VIDEO = 4 * TimeManager.MIN_SEC;     //동영상 재생 후 enable 되기까지의 시간
+    public long DELAY_SEC_GOOGLE_AD_INTERSTIAL = 5 * TimeManager.MIN_SEC;//전면 광고 노출 후 enable 되기까지의 시간
 
-    public long DELAY_SEC_AD_COLONY = 4 * 60;           //동영상 재생 후 enable 되기까지의 시간
+    public long DELAY_SEC_AD_COLONY = 4 * TimeManager.MIN_SEC;           //동영상 재생 후 enable 되기까지의 시간
 }
 
 public class AdManager : MonoBehaviour
