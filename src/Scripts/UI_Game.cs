@@ -638,7 +638,7 @@ public class UI_Game : MonoBehaviour
     }
 #endregion
 
-#region EVICIL
+#region EVENT
     void ON_GAMESCENE_START()
     {
         foreach(UI_ClickBuff ui in _c._lstClickBuff)

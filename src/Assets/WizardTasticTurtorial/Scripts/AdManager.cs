@@ -52,12 +52,12 @@ public class AdManager : MonoBehaviour
         {
             if (_instance == null)
             {
-                GameObject nmo = GameObject.Find("@AdManager");
-                if (nmo == null)
+                GameObject go = GameObject.Find("@AdManager");
+                if (go == null)
                 {
-                    nmo = new GameObject("@AdManager");
+                    go = new GameObject("@AdManager");
                 }
-                _instance = nmo.GetOrAddComponent<AdManager>();
+                _instance = go.GetOrAddComponent<AdManager>();
             }
             return _instance;
         }
