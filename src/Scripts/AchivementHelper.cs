@@ -15,7 +15,7 @@ public static class AchivementHelper
 		_data._lstUserAchivement.Clear();
 	}
 
-	private static bool _initiazlied = false;
+	private static bool _initialized = false;
 	public static void Initialize()
 	{
 		_killMonster = GetUserAchivementInfo(ACHIVEMENT_TYPE.MONSTER_KILL);
@@ -27,10 +27,10 @@ public static class AchivementHelper
 		_unitSpawn = GetUserAchivementInfo(ACHIVEMENT_TYPE.UNIT_SPAWN);
 		_unitLevel = GetUserAchivementInfo(ACHIVEMENT_TYPE.UNIT_LEVEL);
 			
-		if (!_initiazlied)
+		if (!_initialized)
 		{
 			RegisterEvent();
-			_initiazlied = true;
+			_initialized = true;
 		}
 	}
 
@@ -73,7 +73,7 @@ public static class AchivementHelper
 		{
 			_killMonster.value++;
 		};
-		EH.ON_BOOS_DIE += (x) =>
+		EH.ON_BOSS_DIE += (x) =>
 		{
 			_bossKill.value++;
 		};

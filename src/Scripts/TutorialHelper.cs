@@ -18,11 +18,11 @@ public static class TutorialHelper
 		// 이벤트 등록
 		EH.ON_ENEMY_DIE -= ON_ENEMY_DIE;
 		EH.ON_UNIT_SPAWN -= ON_UNIT_SPAWN;
-		EH.ON_BOOS_FAIL -= ON_BOOS_FAIL;
+		EH.ON_BOSS_FAIL -= ON_BOSS_FAIL;
 
 		EH.ON_ENEMY_DIE += ON_ENEMY_DIE;
 		EH.ON_UNIT_SPAWN += ON_UNIT_SPAWN;
-		EH.ON_BOOS_FAIL += ON_BOOS_FAIL;
+		EH.ON_BOSS_FAIL += ON_BOSS_FAIL;
 
 		// 리소스 경로 설정
 		_dic [TYPE.MENU_DESC] = "Prefab/UI/Tutorial/TUTORIAL_MENU_DESC";
@@ -80,11 +80,11 @@ public static class TutorialHelper
 		}
 	}
 
-	static void ON_BOOS_FAIL()
+	static void ON_BOSS_FAIL()
 	{
 		// 이미 했으면 끔
 		if (PlayerPrefs.GetInt (PlayerPrefabsKey.TUTORIAL_BOSS_FAIL) == 1) {
-			EH.ON_BOOS_FAIL -= ON_BOOS_FAIL;
+			EH.ON_BOSS_FAIL -= ON_BOSS_FAIL;
 			return;
 		}
 

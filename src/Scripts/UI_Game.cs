@@ -151,14 +151,14 @@ public class UI_Game : MonoBehaviour
         _c._goGoldBucket.SetActive(false);
 
         StopAllCoroutines();
-        StartCoroutine(Co_ChceckNew());
+        StartCoroutine(Co_CheckNew());
     }
 
     void OnEnable()
     {
         EH.ON_GAMESCENE_START += ON_GAMESCENE_START;
         EH.ON_ACHIVEMENT_COMPLETED += ON_ACHIVEMENT_COMPLETED;
-        EH.ON_CLCIK_BUFF_STATE_CHANGED += ON_CLCIK_BUFF_STATE_CHANGED;
+        EH.ON_CLICK_BUFF_STATE_CHANGED += ON_CLICK_BUFF_STATE_CHANGED;
         EH.ON_ACTIVE_SKILL_STATE_CHANGED += ON_ACTIVE_SKILL_STATE_CHANGED;
     }
     
@@ -166,7 +166,7 @@ public class UI_Game : MonoBehaviour
     {
         EH.ON_GAMESCENE_START -= ON_GAMESCENE_START;
         EH.ON_ACHIVEMENT_COMPLETED -= ON_ACHIVEMENT_COMPLETED;
-        EH.ON_CLCIK_BUFF_STATE_CHANGED -= ON_CLCIK_BUFF_STATE_CHANGED;
+        EH.ON_CLICK_BUFF_STATE_CHANGED -= ON_CLICK_BUFF_STATE_CHANGED;
         EH.ON_ACTIVE_SKILL_STATE_CHANGED -= ON_ACTIVE_SKILL_STATE_CHANGED;
     }
 
@@ -175,7 +175,7 @@ public class UI_Game : MonoBehaviour
         _c._uiGameMenu.Hide();
     }
 
-    IEnumerator Co_ChceckNew()
+    IEnumerator Co_CheckNew()
     {
         while(true)
         {
@@ -560,7 +560,7 @@ public class UI_Game : MonoBehaviour
         return null;
     }
 
-    void ON_CLCIK_BUFF_STATE_CHANGED(UserClickBuffInfo userInfo)
+    void ON_CLICK_BUFF_STATE_CHANGED(UserClickBuffInfo userInfo)
     {
         UI_ClickBuff uiClickBuff = GetClickBuff(userInfo.seq);
 

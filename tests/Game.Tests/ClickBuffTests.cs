@@ -204,7 +204,7 @@ public class ClickBuffTests
 			if (Buffs.Count > 3) faults.Add("more than the buff blocks");
 			if (!b.info.isShowAd && Buffs.Exists(x => x != b && x.info.type == b.info.type)) faults.Add("second " + b.info.type);
 		};
-		EH.ON_CLCIK_BUFF_STATE_CHANGED += onChange;
+		EH.ON_CLICK_BUFF_STATE_CHANGED += onChange;
 		try
 		{
 			UnityEngine.Random.InitState(21);
@@ -225,7 +225,7 @@ public class ClickBuffTests
 		}
 		finally
 		{
-			EH.ON_CLCIK_BUFF_STATE_CHANGED -= onChange;
+			EH.ON_CLICK_BUFF_STATE_CHANGED -= onChange;
 			data.respawnTimeMinLimit = min;
 			data.respawnTimeMaxLimit = max;
 			AdManager.Instance._delaySecSetting = delays;

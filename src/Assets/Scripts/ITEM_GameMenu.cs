@@ -83,7 +83,7 @@ public class ITEM_GameMenu : MonoBehaviour
 	ShopInfo 			_shopInfo		= null;
 	PassiveSkill 		_passiveSkill 	= null;
 	ActiveSkill 		_activeSkill 	= null;
-	User_Artifact		_usreArtifact	= null;
+	User_Artifact		_userArtifact	= null;
 
 	TYPE				_type			= TYPE.SHOP;
 	bool 				_bindComponent	= false;
@@ -166,7 +166,7 @@ public class ITEM_GameMenu : MonoBehaviour
 		_type				= type;
 		_passiveSkill 		= null;
 		_activeSkill		= null;
-		_usreArtifact		= null;
+		_userArtifact		= null;
 		_shopInfo			= null;
 
 		_c._shop._go.SetActive( type == TYPE.SHOP );
@@ -330,11 +330,11 @@ public class ITEM_GameMenu : MonoBehaviour
 
 		SetType( TYPE.ARTIFACT );
 
-		_usreArtifact 		= userArtifact;
+		_userArtifact 		= userArtifact;
 
 		int 				curLevel			= userArtifact.level;
-		ArtifactInfo 		info 				= DataManager.Instance._dicArtifactInfo[ _usreArtifact.id ];
-		ArtifactLevelInfo	levelInfo			= DataManager.Instance.GetArtifactLevelInfo( _usreArtifact.id, curLevel );
+		ArtifactInfo 		info 				= DataManager.Instance._dicArtifactInfo[ _userArtifact.id ];
+		ArtifactLevelInfo	levelInfo			= DataManager.Instance.GetArtifactLevelInfo( _userArtifact.id, curLevel );
 
 		UtilForNGUI.SetSprite( _c._artifact._spIcon, info.icon, 	string.Empty );
 		_c._artifact._wtlName.Set( StringManager.Instance.Get( info.name ) );
@@ -349,7 +349,7 @@ public class ITEM_GameMenu : MonoBehaviour
 		}
 		else
 		{
-			_c._artifact._wtlPrice.Set( DataManager.Instance.GetArtifactUpgradeGas( _usreArtifact.id, curLevel )  );
+			_c._artifact._wtlPrice.Set( DataManager.Instance.GetArtifactUpgradeGas( _userArtifact.id, curLevel )  );
 		}
 
 		_c.disable.SetActive( false );
@@ -487,14 +487,14 @@ public class ITEM_GameMenu : MonoBehaviour
 	{
 		EH.Send( EH.ON_CLICK_BUTTON, CLICK_BUTTON_TYPE.SKILL_UPGRADE );
 
-		GameGlobal.Instance._gameScene.ArtifactUpgrade( _usreArtifact );
+		GameGlobal.Instance._gameScene.ArtifactUpgrade( _userArtifact );
 	}
 
 	void OnClick_btn_bg( GameObject go )
 	{
 		if( _type == TYPE.ARTIFACT )
 		{
-			PopupManager.Show<Popup_ArtifactReSell> ( _usreArtifact );
+			PopupManager.Show<Popup_ArtifactReSell> ( _userArtifact );
 		}
 	}
 

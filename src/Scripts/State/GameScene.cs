@@ -348,7 +348,7 @@ public class GameScene : MonoBehaviour
         SetState(STATE.START);
          
         _ui.DirectionBossFail();
-        EH.Send(EH.ON_BOOS_FAIL);
+        EH.Send(EH.ON_BOSS_FAIL);
     }
 
     private bool ProcessAutoDrag()
@@ -595,7 +595,7 @@ public class GameScene : MonoBehaviour
 
         if(enemy._isBoss)
         {
-            EH.Send(EH.ON_BOOS_DIE, enemy);
+            EH.Send(EH.ON_BOSS_DIE, enemy);
         }
 
         double gold = StageHelper.GetEnemyGold(enemy);

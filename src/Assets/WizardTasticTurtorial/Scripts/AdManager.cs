@@ -581,10 +581,10 @@ public class AdManager : MonoBehaviour
 
         if (_lastViewTime_GoogleInterstialReward > 0)
         {
-            long valGoogleAdVidoe = (_lastViewTime_GoogleInterstialReward + _delaySecSetting.DELAY_SEC_GOOGLE_AD_VIDEO) - currTime;
-            if (valGoogleAdVidoe < retVal)
+            long valGoogleAdVideo = (_lastViewTime_GoogleInterstialReward + _delaySecSetting.DELAY_SEC_GOOGLE_AD_VIDEO) - currTime;
+            if (valGoogleAdVideo < retVal)
             {
-                retVal = valGoogleAdVidoe;
+                retVal = valGoogleAdVideo;
             }
         }
         else

@@ -357,7 +357,7 @@ public class UserClickBuffInfo
             }
         }
         StageHelper.RefreshBuff();
-        EH.Send<UserClickBuffInfo>(EH.ON_CLCIK_BUFF_STATE_CHANGED, this);
+        EH.Send<UserClickBuffInfo>(EH.ON_CLICK_BUFF_STATE_CHANGED, this);
     }
 }
 

@@ -41,21 +41,21 @@ public abstract class PopupBase : MonoBehaviour
 		_isClosing	=	true;
 		InputManager.Instance._lock	=	false;
 
-		StartCoroutine("Co_Destory");
+		StartCoroutine("Co_Destroy");
 	}
 
-	private IEnumerator Co_Destory()
+	private IEnumerator Co_Destroy()
 	{
 		if (_ani != null)
 		{
-			WTLog.Log("Co_Destory1");
+			WTLog.Log("Co_Destroy1");
 			_ani.Play("Close1");
 
 			while (_ani.isPlaying)
 				yield return null;
 		}
 
-			WTLog.Log("Co_Destory2");
+			WTLog.Log("Co_Destroy2");
 		Destroy(gameObject);
 	}
 }
