@@ -20,7 +20,7 @@ public class ActiveSkill
 	public int _level {get{return _userInfo.level;}}
 	public ActiveSkillInfo _info { get { return DataManager.Instance._dicActiveSkillInfo[_userInfo.id]; } }
 	public float _value { get { return DataManager.Instance.GetActiveSkillLevelInfo(_id, _level).value; } }
-	public float _duration {get{return _info.baseDuration + ArtifactHelper.GetActiveSkillDurationIncresedValue(_id);}}
+	public float _duration {get{return _info.baseDuration + ArtifactHelper.GetActiveSkillDurationIncreasedValue(_id);}}
 	public float _cooldown { get { return _info.baseCooldown - ArtifactHelper.GetActiveSkillCooldownDecreasedValue(_id); } }
 	public long _lastSkillUseTicks;
 	public long _skillUseTime;

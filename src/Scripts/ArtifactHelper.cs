@@ -68,7 +68,7 @@ public static class ArtifactHelper
         return ret;
     }
 
-    public static float GetActiveSkillDurationIncresedValue(int activeSkillId)
+    public static float GetActiveSkillDurationIncreasedValue(int activeSkillId)
     {
 		float ret = 0;
 	    _dicDurationIncreaseValue.TryGetValue(activeSkillId, out ret);

@@ -54,15 +54,15 @@ public class Block : MonoBehaviour
 	public static Block Create(BlockInfo blockInfo, GameObject goParent)
 	{
 		string blockPrefabPath = string.Empty;
-		if( gameutil.GetBlockTypeFamiliy( blockInfo.type) == BLOCK_TYPE.ENEMY_PASS)
+		if( gameutil.GetBlockTypeFamily( blockInfo.type) == BLOCK_TYPE.ENEMY_PASS)
 		{
 			blockPrefabPath = GetPathPrefabPath(blockInfo.passDir1);
 		}
-		else if( gameutil.GetBlockTypeFamiliy( blockInfo.type) == BLOCK_TYPE.UNIT)
+		else if( gameutil.GetBlockTypeFamily( blockInfo.type) == BLOCK_TYPE.UNIT)
 		{
 			blockPrefabPath = "Prefab/Map/Block_UNIT";
 		}
-		else if( gameutil.GetBlockTypeFamiliy( blockInfo.type) == BLOCK_TYPE.NONE)
+		else if( gameutil.GetBlockTypeFamily( blockInfo.type) == BLOCK_TYPE.NONE)
 		{
 			blockPrefabPath = "Prefab/Map/Block_NONE";
 		}
@@ -73,7 +73,7 @@ public class Block : MonoBehaviour
 		block._go = go;
 		block._tr = go.transform;
 
-		if( gameutil.GetBlockTypeFamiliy( blockInfo.type) == BLOCK_TYPE.ENEMY_PASS)
+		if( gameutil.GetBlockTypeFamily( blockInfo.type) == BLOCK_TYPE.ENEMY_PASS)
 		{
 			string blockPrefabPath2 = GetPathPrefabPath(blockInfo.passDir2);
 			if( blockInfo.passDir2 != BLOCK_PASS_DIR.NONE)
@@ -95,7 +95,7 @@ public class Block : MonoBehaviour
 		_map = map;
 		_blockInfo = blockInfo;
 		_index = index;
-		if (gameutil.GetBlockTypeFamiliy(blockInfo.type) == BLOCK_TYPE.UNIT)
+		if (gameutil.GetBlockTypeFamily(blockInfo.type) == BLOCK_TYPE.UNIT)
 		{
 			_goTileSpawn = util.Find(_go, "spawn");
 			_goTileNormal = util.Find(_go, "normal");

@@ -178,8 +178,8 @@ public static class StageHelper
 	static void SetGoldBuffRatio()
 	{
 		// 스테이지 + 라운드 버프
-		double baseStageGoldRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.goldIncreaseRatioPerStage, _curStage-1);
-		double baseRoundGoldRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.goldIncreaseRatioPerRound, _curRound-1);
+		double baseStageGoldRatio = Math.Pow( DataManager.Instance._stageDesignInfo.goldIncreaseRatioPerStage, _curStage-1);
+		double baseRoundGoldRatio = Math.Pow( DataManager.Instance._stageDesignInfo.goldIncreaseRatioPerRound, _curRound-1);
 		// 아티펙트
 		double artifactNormalGoldRatio = 1d;
 		double artifactBossGoldRatio = 1d;
@@ -231,7 +231,7 @@ public static class StageHelper
 
 	public static bool IsBoss()
 	{
-		return DataManager.Instance._stageDesiginInfo.bossStageDuration == _curRound;
+		return DataManager.Instance._stageDesignInfo.bossStageDuration == _curRound;
 	}
 
 	#region 수치 계산
@@ -270,9 +270,9 @@ public static class StageHelper
 		int enemyStage = GetEnemyStage (stage);
 		EnemyInfo info = isBoss ? DataManager.Instance._dicEnemyBossInfo [enemyStage] : DataManager.Instance._dicEnemyInfo [enemyStage];
 		// 스테이지별
-		double stageRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerStage, stage-1);
+		double stageRatio = Math.Pow( DataManager.Instance._stageDesignInfo.addEnemyHPRatioPerStage, stage-1);
 		// 라운드별
-		double roundRatio = Math.Pow( DataManager.Instance._stageDesiginInfo.addEnemyHPRatioPerRound, round-1);
+		double roundRatio = Math.Pow( DataManager.Instance._stageDesignInfo.addEnemyHPRatioPerRound, round-1);
 
 		return info.baseHp * stageRatio * roundRatio;
 	}
@@ -345,7 +345,7 @@ public static class StageHelper
 	public static bool IsMimic()
 	{
 		int rand = util.Random (1, 100);
-		return DataManager.Instance._stageDesiginInfo.mimicProb + _additionalMimicProb >= rand;
+		return DataManager.Instance._stageDesignInfo.mimicProb + _additionalMimicProb >= rand;
 	}
 
 	#endregion

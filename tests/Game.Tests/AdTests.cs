@@ -92,7 +92,7 @@ public class AdTests
 
 	static int Seed(bool pass)
 	{
-		int prob = DataManager.Instance._stageDesiginInfo.interstitialAchivementProb;
+		int prob = DataManager.Instance._stageDesignInfo.interstitialAchivementProb;
 		for (int s = 1; ; s++)
 		{
 			Random.InitState(s);
@@ -116,10 +116,10 @@ public class AdTests
 	public void Interstitial_FromItsStage_PastResumeDelayAndCoolTime_ByChance()
 	{
 		G.NewGame();
-		StageDesignInfo info = DataManager.Instance._stageDesiginInfo;
+		StageDesignInfo info = DataManager.Instance._stageDesignInfo;
 		int coolTime = info.interstitialCoolTime;
 		info.interstitialCoolTime = 0;	// one that another test's tap showed does not hold these back
-		long now = TimeManager.GetCurrntUTCTime();
+		long now = TimeManager.GetCurrentUTCTime();
 		try
 		{
 			G.Data._curStage = info.interstitialStageLimit - 1;

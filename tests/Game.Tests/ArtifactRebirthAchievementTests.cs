@@ -26,7 +26,7 @@ public class ArtifactRebirthAchievementTests : IDisposable
 		G.Click("ITEM_GameMenu_1/artifact_gacha/btn_upgrade");
 		Assert.Equal(S.Get("artifact_gacha_confirm"), G.Text("POPUP_YesNo(Clone)/label1"));
 		G.Click("POPUP_YesNo(Clone)/btn_ok");
-		Assert.Equal(DataManager.Instance._stageDesiginInfo.firstArtifact, Assert.Single(Owned).id);
+		Assert.Equal(DataManager.Instance._stageDesignInfo.firstArtifact, Assert.Single(Owned).id);
 		Assert.Equal(0, G.Data._gas);
 		Assert.Equal(S.Get("af_name_1"), G.Text("POPUP_ArtifactGacha(Clone)/desc/name"));
 		G.Click("POPUP_ArtifactGacha(Clone)/btn_ok");

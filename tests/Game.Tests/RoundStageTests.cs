@@ -8,7 +8,7 @@ public class RoundStageTests : System.IDisposable
 	// leaves a new game behind for whatever test comes next
 	public void Dispose() { G.NewGame(); }
 
-	static StageDesignInfo D { get { return DataManager.Instance._stageDesiginInfo; } }
+	static StageDesignInfo D { get { return DataManager.Instance._stageDesignInfo; } }
 
 	static bool Active(string path) { return G.Find(path) != null; }
 

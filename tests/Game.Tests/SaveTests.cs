@@ -117,7 +117,7 @@ public class SaveTests
 		SpawnUnit();
 		Assert.True(G.RunUntil(() => G.Scene._lstEnemy.Count > 0, 3f));
 		EngineLoop.SendApplicationPause(true);
-		Assert.InRange(TimeManager.GetCurrntUTCTime() - G.Data._lastPauseSec, 0, 1);
+		Assert.InRange(TimeManager.GetCurrentUTCTime() - G.Data._lastPauseSec, 0, 1);
 		G.Data._lastPauseSec -= seconds;
 	}
 

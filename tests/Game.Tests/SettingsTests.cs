@@ -42,7 +42,7 @@ public class SettingsTests
 			Assert.NotEqual(lang, StringManager._langType);
 			Assert.Equal((int)StringManager._langType, PlayerPrefs.GetInt(PlayerPrefabsKey.LANG_TYPE, -1));
 			Assert.Equal(StringManager.Instance.Get(StringManager._langType == StringManager.LANG_TYPE.KR ? "korean" : "english"), G.Text("pivot/language/lblLang"));
-			Assert.Equal(StringManager.Instance.Get("unlock_stage", DataManager.Instance._stageDesiginInfo.artifactUnlockStage), G.Text(lockPath));
+			Assert.Equal(StringManager.Instance.Get("unlock_stage", DataManager.Instance._stageDesignInfo.artifactUnlockStage), G.Text(lockPath));
 			Assert.NotEqual(lockText, G.Text(lockPath));
 			Assert.Equal(StringManager.Instance.Get("tutorial_title_1"), G.Text("ITEM_Tutorial_1/label"));
 			Assert.NotEqual(row, G.Text("ITEM_Tutorial_1/label"));

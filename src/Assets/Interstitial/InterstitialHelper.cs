@@ -16,10 +16,10 @@ public static class InterstitialHelper
 
 	private static void ON_CLICK_BUTTON(CLICK_BUTTON_TYPE type)
 	{
-		StageDesignInfo		stageDesignInfo	=	DataManager.Instance._stageDesiginInfo;
+		StageDesignInfo		stageDesignInfo	=	DataManager.Instance._stageDesignInfo;
 
 		// 전면광고가 나갈 수 있는 스테이지 리미트
-		long	curTime	=	TimeManager.GetCurrntUTCTime();
+		long	curTime	=	TimeManager.GetCurrentUTCTime();
 		if (StageHelper._curStage < stageDesignInfo.interstitialStageLimit)
 			return;
 
@@ -54,12 +54,12 @@ public static class InterstitialHelper
 		if (Application.isEditor)
 		{
 			PopupManager.Show<Popup_YesNo>(new Popup_YesNo.ARG(){_msg = "Show:Interstital"});
-			_lastShowTime	=	TimeManager.GetCurrntUTCTime();
+			_lastShowTime	=	TimeManager.GetCurrentUTCTime();
 		}
 		else
 		{
 			if (AdManager.Instance.ShowInterstial())
-				_lastShowTime	=	TimeManager.GetCurrntUTCTime();
+				_lastShowTime	=	TimeManager.GetCurrentUTCTime();
 		}
 	}
 }

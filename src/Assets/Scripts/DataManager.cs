@@ -18,7 +18,7 @@ public class DataManager
 	}
 
 	// null until Load (InGameData checks it)
-	public StageDesignInfo										_stageDesiginInfo;
+	public StageDesignInfo										_stageDesignInfo;
 	public Dictionary<int, UnitInfo>							_dicUnitInfo				= new Dictionary<int, UnitInfo>();
 	public Dictionary<int, EnemyInfo>							_dicEnemyInfo				= new Dictionary<int, EnemyInfo>();		// by stage
 	public Dictionary<int, EnemyInfo>							_dicEnemyBossInfo			= new Dictionary<int, EnemyInfo>();		// by stage
@@ -78,7 +78,7 @@ public class DataManager
 	{
 		StringManager.Instance.Load(true);
 
-		_stageDesiginInfo	= LoadKeyValue<StageDesignInfo>("StageDesignInfo");
+		_stageDesignInfo	= LoadKeyValue<StageDesignInfo>("StageDesignInfo");
 		_clickBuffDataInfo	= LoadKeyValue<ClickBuffDataInfo>("ClickBuffDataInfo");
 
 		_dicUnitInfo.Clear();

@@ -30,9 +30,9 @@ public class GameGlobal : MonoBehaviour
 
 	void SaveTicks()
 	{
-		if(TimeManager.GetCurrntUTCTime() > _ingameData._lastPauseSec)
+		if(TimeManager.GetCurrentUTCTime() > _ingameData._lastPauseSec)
 		{
-			_ingameData._lastPauseSec = TimeManager.GetCurrntUTCTime();
+			_ingameData._lastPauseSec = TimeManager.GetCurrentUTCTime();
 			WTLog.Log("SaveTicks():" + _ingameData._lastPauseSec);
 		}
 	}
@@ -41,13 +41,13 @@ public class GameGlobal : MonoBehaviour
 	{
 		if(pause)
 		{
-			_onApplicationPauseTrueTime = TimeManager.GetCurrntUTCTime();
+			_onApplicationPauseTrueTime = TimeManager.GetCurrentUTCTime();
 			SaveTicks();
 			SaveIngameData();
 		}
 		else
 		{
-			_onApplicationPauseFalseTime = TimeManager.GetCurrntUTCTime();
+			_onApplicationPauseFalseTime = TimeManager.GetCurrentUTCTime();
 			_gameScene.RefreshBucket();
 		}
 	}

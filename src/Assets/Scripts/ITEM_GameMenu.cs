@@ -224,7 +224,7 @@ public class ITEM_GameMenu : MonoBehaviour
 
 		if( shopInfo.type == SHOP_TYPE.SHOP_FUSION &&  shopInfo.priceType == 1 )
 		{
-			int unlockStage = DataManager.Instance._stageDesiginInfo.adUnlockStage;
+			int unlockStage = DataManager.Instance._stageDesignInfo.adUnlockStage;
 			bool disabled = unlockStage > GameGlobal.Instance._ingameData._curStage;
 			_c.disable.SetActive( disabled );
 			_c._wtlDisable.Set( unlockStage );
@@ -381,7 +381,7 @@ public class ITEM_GameMenu : MonoBehaviour
 		
 		SetType( TYPE.REBIRTH );
 
-		int stage = DataManager.Instance._stageDesiginInfo.rebirthStage;
+		int stage = DataManager.Instance._stageDesignInfo.rebirthStage;
 
 		bool disabled = stage > GameGlobal.Instance._ingameData._curStage;
 		_c.disable.SetActive( disabled );

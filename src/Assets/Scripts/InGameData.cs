@@ -49,9 +49,9 @@ public class InGameData
 
 	public InGameData()
 	{
-		if( DataManager.Instance._stageDesiginInfo != null )
+		if( DataManager.Instance._stageDesignInfo != null )
 		{
-			_maxRound = DataManager.Instance._stageDesiginInfo.bossStageDuration;
+			_maxRound = DataManager.Instance._stageDesignInfo.bossStageDuration;
 		}
 	}
 
@@ -59,11 +59,11 @@ public class InGameData
 	{
 		_curStage 				= 1;
 		_curRound 				= 1;
-		_maxRound				= DataManager.Instance._stageDesiginInfo.bossStageDuration;
+		_maxRound				= DataManager.Instance._stageDesignInfo.bossStageDuration;
 		_canTryBoss 			= false;
 		_gold 					= 0;
 		_curUnitSpawnDuration 	= 5f;
-		_lastPauseSec 			= TimeManager.GetCurrntUTCTime();
+		_lastPauseSec 			= TimeManager.GetCurrentUTCTime();
 		_goldBucket 			= 0;
 		_lstActiveSkill.Clear();
 		_lstPassiveSkill.Clear();

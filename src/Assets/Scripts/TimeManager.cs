@@ -14,8 +14,8 @@ public static class TimeManager
 
     public static long ToUTCTime(DateTime date)
     {
-        DateTime unixSTart = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-        return Convert.ToInt64((date - unixSTart).TotalSeconds);
+        DateTime unixStart = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+        return Convert.ToInt64((date - unixStart).TotalSeconds);
     }
 
     public static long ToUTCTime(string date_str)
@@ -28,11 +28,11 @@ public static class TimeManager
 
 	public static long ToUtcTime(System.DateTime dateTime)
 	{
-		System.DateTime unixSTart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
-		return System.Convert.ToInt64((dateTime - unixSTart).TotalSeconds);
+		System.DateTime unixStart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
+		return System.Convert.ToInt64((dateTime - unixStart).TotalSeconds);
 	}
 
-	public static long GetCurrntUTCTime()
+	public static long GetCurrentUTCTime()
 	{
 		return ToUtcTime(System.DateTime.UtcNow);
 	}
@@ -51,7 +51,7 @@ public static class TimeManager
 
 	public static System.DateTime ToCSharpTime(long unixTime)
 	{
-		System.DateTime unixSTart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
-		return unixSTart.AddSeconds(System.Convert.ToDouble(unixTime));
+		System.DateTime unixStart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
+		return unixStart.AddSeconds(System.Convert.ToDouble(unixTime));
 	}
 }

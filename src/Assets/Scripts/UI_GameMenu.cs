@@ -113,9 +113,9 @@ public class UI_GameMenu : MonoBehaviour
         var rebirth = AchivementHelper.GetUserAchivementInfo(ACHIVEMENT_TYPE.REBIRTH_COUNT);
         var isMallUser = rebirth != null && (int)rebirth.value > 0;
 
-        var passiveStage = DataManager.Instance._stageDesiginInfo.passiveSkillUnlockStage;
-        var activeStage = DataManager.Instance._stageDesiginInfo.activeSkillUnlockStage;
-        var artifactStage = DataManager.Instance._stageDesiginInfo.artifactUnlockStage;
+        var passiveStage = DataManager.Instance._stageDesignInfo.passiveSkillUnlockStage;
+        var activeStage = DataManager.Instance._stageDesignInfo.activeSkillUnlockStage;
+        var artifactStage = DataManager.Instance._stageDesignInfo.artifactUnlockStage;
 
         var stage = GameGlobal.Instance._ingameData._curStage;
 

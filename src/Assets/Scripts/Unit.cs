@@ -51,7 +51,7 @@ public class Unit : MonoBehaviour
     float _fireDelay;
     double _powerSeed;
 
-    public Block _blockTaraget;
+    public Block _blockTarget;
 
     private class Comp
     {
@@ -95,7 +95,7 @@ public class Unit : MonoBehaviour
             _ui = UI_UnitInfo.Create(gameScene._ui._pivotUnitInfo);
             _ui.Initialize();
         }
-        _powerSeed = DataManager.Instance._stageDesiginInfo.addUnitAttackPowerPerLevel;
+        _powerSeed = DataManager.Instance._stageDesignInfo.addUnitAttackPowerPerLevel;
         _id = id;
         _gameScene = gameScene;
         _block = block;
@@ -181,9 +181,9 @@ public class Unit : MonoBehaviour
     {
         if (_state == STATE.LANDING)
         {
-            if (_block._index == _blockTaraget._index)
+            if (_block._index == _blockTarget._index)
             {
-                _blockTaraget.SetState(Block.STATE.NONE);
+                _blockTarget.SetState(Block.STATE.NONE);
                 SetState(STATE.PLAYING);
             }
             else
@@ -192,19 +192,19 @@ public class Unit : MonoBehaviour
                 _block.SetState(Block.STATE.NONE);
                 _block = null;
 
-                if (_blockTaraget._unit == null)
+                if (_blockTarget._unit == null)
                 {
-                    _blockTaraget.SetUnit(this);
-                    _blockTaraget.SetState(Block.STATE.NONE);
-                    _block = _blockTaraget;
+                    _blockTarget.SetUnit(this);
+                    _blockTarget.SetState(Block.STATE.NONE);
+                    _block = _blockTarget;
                     SetState(STATE.PLAYING);
                 }
                 else
                 {
-                    _blockTaraget.SetState(Block.STATE.NONE);
-                    _blockTaraget._unit.SetLevel(_blockTaraget._unit._level + 1);
-                    _blockTaraget._unit.SetState(STATE.SPAWN);
-                    EH.Send( EH.ON_UNIT_FUSION, _blockTaraget._unit );
+                    _blockTarget.SetState(Block.STATE.NONE);
+                    _blockTarget._unit.SetLevel(_blockTarget._unit._level + 1);
+                    _blockTarget._unit.SetState(STATE.SPAWN);
+                    EH.Send( EH.ON_UNIT_FUSION, _blockTarget._unit );
                     SetState(STATE.NONE);
                 }
             }
@@ -289,15 +289,15 @@ public class Unit : MonoBehaviour
         Vector3 mouse = InputManager.Instance._posScreenTouchLast;
         Vector3 worldPos = InputManager.Instance._camera.ScreenToWorldPoint(mouse);
         worldPos.z = 0;
-        _blockTaraget = _gameScene._map.GetNearstBlock(worldPos);
+        _blockTarget = _gameScene._map.GetNearestBlock(worldPos);
 
-        if (_blockTaraget == null)
+        if (_blockTarget == null)
         {
-            _blockTaraget = _block;
+            _blockTarget = _block;
         }
-        else if( _blockTaraget._unit != null && _blockTaraget._unit._level != _level)
+        else if( _blockTarget._unit != null && _blockTarget._unit._level != _level)
         {
-            _blockTaraget = _block;
+            _blockTarget = _block;
         }
 
         ProcessLanding();
@@ -305,9 +305,9 @@ public class Unit : MonoBehaviour
 
     public void ProcessLanding()
     {
-        _blockTaraget.SetState(Block.STATE.LANDING);
+        _blockTarget.SetState(Block.STATE.LANDING);
         var sp = util.GetOrAddComponent<WT_SpringPosition>(gameObject);
-        sp.target = _blockTaraget._tr.position;
+        sp.target = _blockTarget._tr.position;
         sp._minSqrMagnitude = 100f;
         sp.enabled = true;
         sp.onFinished = OnDragFinished;

@@ -56,7 +56,7 @@ public static class gameutil
 	}
 
 	// the family that decides a block's prefab: ENEMY_PASS, UNIT or NONE
-	public static BLOCK_TYPE GetBlockTypeFamiliy(BLOCK_TYPE type)
+	public static BLOCK_TYPE GetBlockTypeFamily(BLOCK_TYPE type)
 	{
 		switch (type)
 		{
@@ -124,13 +124,13 @@ public static class gameutil
 
 	private static bool IsBossRound(int round)
 	{
-		return round == DataManager.Instance._stageDesiginInfo.bossStageDuration;
+		return round == DataManager.Instance._stageDesignInfo.bossStageDuration;
 	}
 
 	// the gold of all enemies of that round (its boss too on the boss round)
 	public static double GetEnemyTotalGold(int stage, int round)
 	{
-		StageDesignInfo design = DataManager.Instance._stageDesiginInfo;
+		StageDesignInfo design = DataManager.Instance._stageDesignInfo;
 		int enemyStage = StageHelper.GetEnemyStage(stage);
 		double ratio = Math.Pow(design.goldIncreaseRatioPerStage, stage - 1) * Math.Pow(design.goldIncreaseRatioPerRound, round - 1);
 

@@ -384,7 +384,7 @@ public class GameScene : MonoBehaviour
                 to = rhs;
             }
 
-            from._blockTaraget = to._block;
+            from._blockTarget = to._block;
             from.SetState(Unit.STATE.LANDING);
             from.ProcessLanding();
 
@@ -572,7 +572,7 @@ public class GameScene : MonoBehaviour
 
             if (_queueWillSpawnEnemyInfo.Count > 0)
             {
-                yield return new WaitForSeconds(DataManager.Instance._stageDesiginInfo.spawnDuration / 5);
+                yield return new WaitForSeconds(DataManager.Instance._stageDesignInfo.spawnDuration / 5);
             }
             else
             {
@@ -1038,7 +1038,7 @@ public class GameScene : MonoBehaviour
         if (_data._lstUserArtifact.Count == 0)
         {
             // WelCome due to maintain First Big Artifact
-            int firstArtifactID = DataManager.Instance._stageDesiginInfo.firstArtifact;
+            int firstArtifactID = DataManager.Instance._stageDesignInfo.firstArtifact;
             resultArtifactInfo = lstArtifactInfo.Find(x => x.id == firstArtifactID);
         }
         else
@@ -1093,7 +1093,7 @@ public class GameScene : MonoBehaviour
     {
         _ui.RefreshGoldBucket();
 
-        long elapsedSec = TimeManager.GetCurrntUTCTime() - _data._lastPauseSec;
+        long elapsedSec = TimeManager.GetCurrentUTCTime() - _data._lastPauseSec;
         if(Settings._minAutoGoldTime > elapsedSec)
         {
             yield break;

@@ -113,7 +113,7 @@ public class Map : MonoBehaviour
 				_lstBlock.Add(block);
 
 				// units
-				if (gameutil.GetBlockTypeFamiliy(block._blockInfo.type) == BLOCK_TYPE.UNIT)
+				if (gameutil.GetBlockTypeFamily(block._blockInfo.type) == BLOCK_TYPE.UNIT)
 				{
 					UnitBlock	unitBlock	=	new UnitBlock();
 					unitBlock._block		=	block;
@@ -184,7 +184,7 @@ public class Map : MonoBehaviour
 		if (from == null)
 			return GetStartBlock();
 
-		if (gameutil.GetBlockTypeFamiliy(from._block._blockInfo.type) != BLOCK_TYPE.ENEMY_PASS)
+		if (gameutil.GetBlockTypeFamily(from._block._blockInfo.type) != BLOCK_TYPE.ENEMY_PASS)
 		{
 			WTLog.LogError("GetNextBlock failed.");
 			return null;
@@ -241,7 +241,7 @@ public class Map : MonoBehaviour
 		return block;
 	}
 
-	public Block	GetNearstBlock(Vector3 pos)
+	public Block	GetNearestBlock(Vector3 pos)
 	{
 		foreach (UnitBlock	unitBlock in _lstUnitBlock)
 		{

@@ -113,7 +113,7 @@ public class AdManager : MonoBehaviour
             options.resultCallback = HandleShowResult;
             Advertisement.Show(_unityAdsSetting.placmentId, options);
 
-            _lastViewTime_UnityAd = TimeManager.GetCurrntUTCTime();
+            _lastViewTime_UnityAd = TimeManager.GetCurrentUTCTime();
 
             return true;
         }
@@ -166,7 +166,7 @@ public class AdManager : MonoBehaviour
 
             _rewardBasedVideoAd.Show();
 
-            _lastViewTime_GoogleInterstialReward = TimeManager.GetCurrntUTCTime();
+            _lastViewTime_GoogleInterstialReward = TimeManager.GetCurrentUTCTime();
 
             return true;
         }
@@ -294,7 +294,7 @@ public class AdManager : MonoBehaviour
         {
             _interstitial.Show();
 
-            _lastViewTime_GoogleInterstitial = TimeManager.GetCurrntUTCTime();
+            _lastViewTime_GoogleInterstitial = TimeManager.GetCurrentUTCTime();
             _isFirstShowInterstial = true;
 
             return true;
@@ -374,7 +374,7 @@ public class AdManager : MonoBehaviour
 
     void RewardAdColony(bool success)
     {
-        _lastViewTime_AdColony = TimeManager.GetCurrntUTCTime();
+        _lastViewTime_AdColony = TimeManager.GetCurrentUTCTime();
         StartCoroutine(CoProcessCallbackReward(AD_VENDER_TYPE.AD_COLONY));
     }
 
@@ -404,11 +404,11 @@ public class AdManager : MonoBehaviour
             PrepareInterstitialReward();
             _isInitialized_AdMob = true;
         }
-        StopCoroutine("Co_PrefareAd");
-        StartCoroutine("Co_PrefareAd");
+        StopCoroutine("Co_PrepareAd");
+        StartCoroutine("Co_PrepareAd");
     }
 
-    IEnumerator Co_PrefareAd()
+    IEnumerator Co_PrepareAd()
     {
         while (true)
         {
@@ -504,7 +504,7 @@ public class AdManager : MonoBehaviour
     //유니티 광고 지금 시청 가능 여부
     bool IsAbleViewTime_UnityAd()
     {
-        long currTime = TimeManager.GetCurrntUTCTime();
+        long currTime = TimeManager.GetCurrentUTCTime();
         if (currTime <= _lastViewTime_UnityAd + _delaySecSetting.DELAY_SEC_UNITY_AD)
         {
             return false;
@@ -518,7 +518,7 @@ public class AdManager : MonoBehaviour
     //구글 애드몹 시청 가능 여부
     bool IsAbleViewTime_GoogleRewardAd()
     {
-        long currTime = TimeManager.GetCurrntUTCTime();
+        long currTime = TimeManager.GetCurrentUTCTime();
         if (currTime <= _lastViewTime_GoogleInterstialReward + _delaySecSetting.DELAY_SEC_GOOGLE_AD_VIDEO)
         {
             return false;
@@ -532,7 +532,7 @@ public class AdManager : MonoBehaviour
     //구글 전면 광고 시청 가능 여부
     bool IsAbleViewTime_GoogleInterstialShow()
     {
-        long currTime = TimeManager.GetCurrntUTCTime();
+        long currTime = TimeManager.GetCurrentUTCTime();
         if (currTime <= _lastViewTime_GoogleInterstitial + _delaySecSetting.DELAY_SEC_GOOGLE_AD_INTERSTIAL)
         {
             return false;
@@ -546,7 +546,7 @@ public class AdManager : MonoBehaviour
     //AdColony 시청 가능 여부
     bool IsAbleViewTime_AdColony()
     {
-        long currTime = TimeManager.GetCurrntUTCTime();
+        long currTime = TimeManager.GetCurrentUTCTime();
         if (currTime <= _lastViewTime_AdColony + _delaySecSetting.DELAY_SEC_AD_COLONY)
         {
             return false;
@@ -561,7 +561,7 @@ public class AdManager : MonoBehaviour
     //광고 시청 가능 여부와 상관 없이 가장 짧은 광고 재생 가능 남은 시간(초). 광고 배지 표시 여부를 결정하기 위해 획득 가능 시간 계산 시 사용
     private long GetShortestAdVideoSec()
     {
-        long currTime = TimeManager.GetCurrntUTCTime();
+        long currTime = TimeManager.GetCurrentUTCTime();
 
         long retVal = long.MaxValue;
 
