@@ -17,7 +17,7 @@ public static class StageHelper
 	public static float _criticalBuffRatio { get; private set; }
 	public static float _criticalDamageMaxRatio { get; private set; }
 	public static int _additionalMimicProb{ get; private set; }
-	public static double _goldShowGold{ get; private set; }
+	public static double _goldShowerGold{ get; private set; }
 
 	#region 스택별 버프 계산
 
@@ -221,9 +221,9 @@ public static class StageHelper
 		var skill = GameGlobal.Instance._ingameData._lstActiveSkill.Find (x => x._info.type == ACTIVE_SKILL_TYPE.GOLD_SHOWER);
 		bool enable = skill != null && skill._state == ActiveSkill.STATE.PLAYING;
 		if (enable) {
-			_goldShowGold = GetEnemyTotalGold () * skill._value * 0.01d;
+			_goldShowerGold = GetEnemyTotalGold () * skill._value * 0.01d;
 		} else {
-			_goldShowGold = 0d;
+			_goldShowerGold = 0d;
 		}
 	}
 

@@ -103,7 +103,7 @@ public class MenuSkillShopTests : IDisposable
 		foreach (int i in new[] { 2, 3, 5, 6 }) G.Tap("skills/skill" + i + "/UI_CoolTime(Clone)/icon_bg");
 		Assert.Equal(1.3f, StageHelper._attackDurationBuffRatio, 4);
 		Assert.Equal(0.2f, StageHelper._criticalBuffRatio, 4);
-		Assert.Equal(StageHelper.GetEnemyTotalGold() * 0.05, StageHelper._goldShowGold, 6);
+		Assert.Equal(StageHelper.GetEnemyTotalGold() * 0.05, StageHelper._goldShowerGold, 6);
 		int spawns = 0;
 		Action<Unit> count = u => spawns++;
 		EH.ON_UNIT_SPAWN += count;

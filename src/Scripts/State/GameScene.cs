@@ -610,10 +610,10 @@ public class GameScene : MonoBehaviour
 
         _ui.MinusHP(diffHp);
 
-        if(StageHelper._goldShowGold > 0)
+        if(StageHelper._goldShowerGold > 0)
         {
             Vector3 viewpointPos = gameutil.GameToUIPos(enemy._tr.position);
-            _ui.AddGold(viewpointPos, StageHelper._goldShowGold);
+            _ui.AddGold(viewpointPos, StageHelper._goldShowerGold);
         }
     }
 

@@ -16,13 +16,13 @@ public class Map : MonoBehaviour
 	private void OnEnable()
 	{
 		EH.ON_STAGE_CLEAR		+=	ON_STAGE_CLEAR;
-		EH.ON_GAMESCENE_START	+=	ON_GAMESCENE_INITIALIZED;
+		EH.ON_GAMESCENE_START	+=	ON_GAMESCENE_START;
 	}
 
 	private void OnDisable()
 	{
 		EH.ON_STAGE_CLEAR		-=	ON_STAGE_CLEAR;
-		EH.ON_GAMESCENE_START	-=	ON_GAMESCENE_INITIALIZED;
+		EH.ON_GAMESCENE_START	-=	ON_GAMESCENE_START;
 	}
 
 	private void ON_STAGE_CLEAR(int stage)
@@ -33,7 +33,7 @@ public class Map : MonoBehaviour
 		ReplaceBG(stage + 1);
 	}
 
-	private void ON_GAMESCENE_INITIALIZED()
+	private void ON_GAMESCENE_START()
 	{
 		if (_isLoaded == false)
 			return;

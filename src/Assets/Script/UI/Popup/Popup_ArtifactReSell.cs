@@ -11,7 +11,7 @@ public class Popup_ArtifactReSell : PopupBase
 		public	WT_Localize		_wtlDesc2;
 		public	UISprite		_spIcon;
 
-		public	UISprite		_spPriceReCell;
+		public	UISprite		_spPriceReSell;
 		public	UILabel			_lblPrice;
 		public	UISprite		_spPriceReturnGas;
 		public	UILabel			_lblPriceReturnGas;
@@ -34,7 +34,7 @@ public class Popup_ArtifactReSell : PopupBase
 		_c._spIcon			=	util.GetComponent<UISprite>(gameObject, "icon");
 		_c._spPriceReturnGas		=	util.GetComponent<UISprite>(gameObject, "bg_recell/price_artifact");
 		_c._lblPriceReturnGas		=	util.GetComponent<UILabel>(gameObject, "bg_recell/price_artifact/label");
-		_c._spPriceReCell	=	util.GetComponent<UISprite>(gameObject, "bg_recell/btn_recell/price");
+		_c._spPriceReSell	=	util.GetComponent<UISprite>(gameObject, "bg_recell/btn_recell/price");
 		_c._lblPrice		=	util.GetComponent<UILabel>(gameObject, "bg_recell/btn_recell/price/label");
 
 		UIEventListener.Get(util.Find(gameObject, "bg_recell/btn_recell")).onClick		=	OnButton_btn_return;
@@ -67,7 +67,7 @@ public class Popup_ArtifactReSell : PopupBase
 		UtilForNGUI.SetSprite(_c._spIcon, artifactInfo.icon);
 
 		// cost
-		_c._spPriceReCell.spriteName	=	StringManager.Instance.GetIcon(ITEM_TYPE.CASH);
+		_c._spPriceReSell.spriteName	=	StringManager.Instance.GetIcon(ITEM_TYPE.CASH);
 		_c._lblPrice.text				=	GetReSellCash().ToString();
 
 		_c._spPriceReturnGas.spriteName	=	StringManager.Instance.GetIcon(ITEM_TYPE.GAS);
