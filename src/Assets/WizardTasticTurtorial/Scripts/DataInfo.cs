@@ -316,7 +316,7 @@ public class ClickBuffDataInfo
 }
 
 [Serializable]
-public class ClickBuffInfo : object
+public class ClickBuffInfo
 {
     public int id;
     [SerializeField]
@@ -336,7 +336,7 @@ public class ClickBuffInfo : object
 
     public void Reparsing()
     {
-        type = (CLICK_BUFF_TYPE)Enum.Parse(typeof(CLICK_BUFF_TYPE), strType); ;
+        type = (CLICK_BUFF_TYPE)Enum.Parse(typeof(CLICK_BUFF_TYPE), strType);
         isShowAd = intIsShowAd == 1;
     }
 }
