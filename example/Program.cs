@@ -1,4 +1,4 @@
-// The host: plays Unity's part for the game (DESIGN.md "The start"). It creates the GameObject with MainScene, as the
+// The host: plays Unity's part for the game. It creates the GameObject with MainScene, as the
 // scene would, runs frames of 1/60 s paced to 60 a second of wall time, and takes commands from standard input, one a
 // line (`#` starts a comment; the end of input quits):
 //   wait SECONDS        run that much game time (while paused: only the wall clock passes, no frames run)
